@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+
+namespace QuaveLia
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            if (IsProcessOpen("KeepRunning") >= 1 || IsProcessOpen("Obderen") >= 1)
+            {
+                Process[] process1 = Process.GetProcessesByName("KeepRunning");
+                Process[] process = Process.GetProcessesByName("Obderen");
+
+                // The watchdog is killed first so it cannot relaunch Obderen while that is being
+                // closed.
+                foreach (Process proc in process1)
+                {
+                    proc.Kill();
+                    Console.WriteLine("Closing Keep Running...");
+                }
+                foreach (Process proc in process)
+                {
+                    proc.Kill();
+                    Console.WriteLine("Closing Obderen...");
+                }
+
+                Console.WriteLine("Starting Obderen...");
+                // Short pause lets the killed processes exit before the new instance starts.
+                Thread.Sleep(500);
+                // Relative path: resolved against the working directory, so launching from
+                // elsewhere fails to find the executable.
+                Process.Start("Obderen.exe");
+            }
+        }
+
+        static int IsProcessOpen(string name)
+        {
+            int count = 0;
+            foreach (Process p in Process.GetProcesses())
+            {
+                // Ordinal, case-sensitive match on the name without ".exe"; returns how many
+                // instances run.
+                if (p.ProcessName.CompareTo(name) == 0)
+                {
+                    count += 1;
+                }
+            }
+
+            return count;
+        }
+    }
+}
