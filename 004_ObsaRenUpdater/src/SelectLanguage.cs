@@ -8,6 +8,11 @@ namespace ObsaRen.Updater
         static Dictionary<string, string> languageDictionary = new Dictionary<string, string>();
         static Dictionary<string, string> selectedLanguageDictionary = new Dictionary<string, string>();
 
+        static SelectLanguage()
+        {
+            FillAvailbleLanguageList();
+        }
+
         static void FillAvailbleLanguageList()
         {
             languageDictionary = new Dictionary<string, string>();

@@ -12,6 +12,7 @@ using System.Globalization;
 using System.Resources;
 using System.Diagnostics;
 using System.Text;
+using PriviTorActivation = LanbeNo.PriviTorActivation;
 
 namespace ObsaRen.Updater
 {

@@ -9,11 +9,6 @@ using System.Linq;
 
 using Obderen.Contracts;
 using Obderen.Contracts.Consts;
-using Obderen.Contracts.Data.BusinessObjects;
-using Obderen.Contracts.Data.DataTransferObjects;
-using Obderen.Contracts.Data.Interception.Proxies;
-using Obderen.Contracts.Data.PetaPoco;
-using Obderen.Contracts.OperationObjects;
 using System.Reflection;
 using Obderen.Data.DAL;
 using Obderen.Base.Utils;

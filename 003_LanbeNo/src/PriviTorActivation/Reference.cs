@@ -297,6 +297,59 @@ namespace LanbeNo.PriviTorActivation {
         }
         
         /// <remarks/>
+        [global::System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/ISimpleLicence/CheckForUpdates", RequestElementName="CheckForUpdates", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=global::System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=global::System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [global::System.Web.Services.WebMethodAttribute(MessageName="CheckForUpdates1")]
+        [return: System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        public PriviTorUpdateType CheckForUpdates([System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string appVer, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string incSerialNumber, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string guid, int licVer, [System.Xml.Serialization.XmlIgnoreAttribute()] bool licVerSpecified, int applicationType, [System.Xml.Serialization.XmlIgnoreAttribute()] bool applicationTypeSpecified, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string application) {
+            object[] results = this.Invoke("CheckForUpdates1", new object[] {
+                        appVer,
+                        incSerialNumber,
+                        guid,
+                        licVer,
+                        licVerSpecified,
+                        applicationType,
+                        applicationTypeSpecified,
+                        application});
+            return ((PriviTorUpdateType)(results[0]));
+        }
+        
+        /// <remarks/>
+        [global::System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/ISimpleLicence/GetPrice", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=global::System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=global::System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [return: System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        public PriviTorPrice GetPrice([System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string appVer, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string incSerialNumber, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string guid, int licVer, [System.Xml.Serialization.XmlIgnoreAttribute()] bool licVerSpecified, int applicationType, [System.Xml.Serialization.XmlIgnoreAttribute()] bool applicationTypeSpecified, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string application) {
+            object[] results = this.Invoke("GetPrice", new object[] {
+                        appVer,
+                        incSerialNumber,
+                        guid,
+                        licVer,
+                        licVerSpecified,
+                        applicationType,
+                        applicationTypeSpecified,
+                        application});
+            return ((PriviTorPrice)(results[0]));
+        }
+        
+        /// <remarks/>
+        [global::System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/ISimpleLicence/PlaceOrder", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=global::System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=global::System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [return: System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        public PriviTorUpdateType PlaceOrder([System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string appVer, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string incSerialNumber, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string guid, int licVer, [System.Xml.Serialization.XmlIgnoreAttribute()] bool licVerSpecified, int applicationType, [System.Xml.Serialization.XmlIgnoreAttribute()] bool applicationTypeSpecified, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string email, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string phone, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string note, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string language, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string application) {
+            object[] results = this.Invoke("PlaceOrder", new object[] {
+                        appVer,
+                        incSerialNumber,
+                        guid,
+                        licVer,
+                        licVerSpecified,
+                        applicationType,
+                        applicationTypeSpecified,
+                        email,
+                        phone,
+                        note,
+                        language,
+                        application});
+            return ((PriviTorUpdateType)(results[0]));
+        }
+        
+        /// <remarks/>
         public new void CancelAsync(object userState) {
             base.CancelAsync(userState);
         }
@@ -445,6 +498,40 @@ namespace LanbeNo.PriviTorActivation {
             }
             set {
                 this.versionsField = value;
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.4161.0")]
+    [global::System.SerializableAttribute()]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.DesignerCategoryAttribute("code")]
+    [global::System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.datacontract.org/2004/07/WebSimpleLicence")]
+    public class PriviTorPrice {
+        
+        private decimal amountField;
+        
+        private bool amountFieldSpecified;
+        
+        /// <remarks/>
+        public decimal Amount {
+            get {
+                return this.amountField;
+            }
+            set {
+                this.amountField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [global::System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool AmountSpecified {
+            get {
+                return this.amountFieldSpecified;
+            }
+            set {
+                this.amountFieldSpecified = value;
             }
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Obderen.Base.Infrastructure;
 using Obderen.Contracts;
 using Obderen.Contracts.Nested;
 

@@ -6,8 +6,6 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using Microsoft.SqlServer.Server;
 using Obderen.Base.Data;
 using Obderen.Base.Nestable;
-using Obderen.Base.TenantGlobals;
-using Obderen.Base.Tenants;
 using Obderen.Contracts;
 using Obderen.Contracts.Nested;
 
@@ -133,9 +131,9 @@ namespace Obderen.Base.Manager
         /// <returns>The retrieved manager.</returns>
         public static TransactionManager GetSovereignManager(ITransactionInfo info)
         {
-            // NestStandalone asks Nestable for a scope standing on its own rather than joining an
-            // open one.
-            return GetManager(info, NestableScopeOptions.NestStandalone);
+            // Sovereign asks Nestable for a scope standing on its own rather than joining an open
+            // one.
+            return GetManager(info, NestableScopeOptions.Sovereign);
         }
         #endregion sovereign manager
 
@@ -197,8 +195,8 @@ namespace Obderen.Base.Manager
         /// <returns>The retrieved manager.</returns>
         public static TransactionManager GetManager(ITransactionInfo info)
         {
-            // Any lets Nestable reuse an open scope for this info or create one if none exists.
-            return GetManager(info, NestableScopeOptions.Any);
+            // Default lets Nestable reuse an open scope for this info or create one if none exists.
+            return GetManager(info, NestableScopeOptions.Default);
         }
         #endregion regular manager
 

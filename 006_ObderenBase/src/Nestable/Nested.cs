@@ -2,7 +2,7 @@ using Obderen.Contracts.Nested;
 
 namespace Obderen.Base.Nestable
 {
-    public abstract class Nested : INested
+    public abstract class Nested : INested, System.IDisposable
     {
         protected Nested(INestedInfo info)
         {

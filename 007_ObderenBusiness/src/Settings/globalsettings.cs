@@ -8,7 +8,6 @@ namespace Obderen.Business.Settings
     using Obderen.Data.DAL;
     using Obderen.Contracts;
     using Obderen.Contracts.NPoco;
-    using Obderen.Base.Logging;
 
     /// <summary>
     /// Global settings class

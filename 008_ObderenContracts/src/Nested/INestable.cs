@@ -7,8 +7,8 @@ namespace Obderen.Contracts.Nested
     /// </summary>
     public enum NestableScopeOptions
     {
-        Required,
-        RequiresNew,
+        Default,
+        New,
         Sovereign
     }
     /// <summary>

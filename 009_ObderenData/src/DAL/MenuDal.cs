@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obderen.Base.Manager;
-using Obderen.Base.Extensions;
 using Obderen.Contracts.NPoco;
-using Obderen.Data.RepositoryInterfaces;
 using Obderen.Data.Transaction;
 using Obderen.Contracts.Criteria;
 

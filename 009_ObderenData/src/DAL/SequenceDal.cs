@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Obderen.Base.Manager;
-using Obderen.Base.Extensions;
 using Obderen.Contracts.NPoco;
-using Obderen.Data.RepositoryInterfaces;
 using Obderen.Data.Transaction;
 using Obderen.Contracts;
-using Obderen.Base.Exceptions;
 
 namespace Obderen.Data.DAL
 {
