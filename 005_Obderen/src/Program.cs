@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Ninject;
 using Obderen.Base;
 using Obderen.Business;
 using Obderen.Business.Settings;
@@ -151,7 +152,7 @@ namespace Obderen
 
 
             log.Info("MainForm RUN!");
-            Application.Run(new Form1());
+            Application.Run(new MainForm());
 
         }
 
@@ -164,12 +165,17 @@ namespace Obderen
 
         public static void InitSettings()
         {
-            InitAppSettings();
+            // The settings live in the database, so it is brought to the program's level first.
+            new DBUpdate.DBUpdater().ChechForUpdate();
 
-            // These values come from the executing assembly's attributes.
+            // These values come from the executing assembly's attributes. The product name is the
+            // settings provider's name, so it is set before the settings are created.
             GlobalSettings.ApplicationProductName = Application.ProductName;
             GlobalSettings.ApplicationCompanyName = Application.CompanyName;
             GlobalSettings.ApplicationProductVersion = Application.ProductVersion;
+
+            InitAppSettings();
+            new License().InitLicense(GlobalSettings.appSettings);
         }
 
 

@@ -147,6 +147,7 @@ namespace Obderen
                     label2.Tag = "Za izvedbo funkcije izberite celotno vrstico.";
                     break;
 
+                case "ERRORACCESSINGDATABASE":
                 case "ERRORSAVEDATABASE":
                     label1.Text = "NAPAKA";
                     pictureBox1.Image = Obderen.Properties.Resources.ErrorAccessingDatabase_128;
@@ -165,8 +166,8 @@ namespace Obderen
                     label2.Tag = "Vaše spremembe niso shranjene.\nMedtem je bila stranka spremenjena.";
                     break;
 
-                // Only the two duplicate-supplier keys show Cancel, so only they let the caller
-                // choose between Yes and Cancel. All other keys offer OK only.
+                // The two duplicate-supplier keys and DBUPDATE2 show Cancel, so only they let the
+                // caller choose between Yes and Cancel. All other keys offer OK only.
                 case "CUSTOMERWITHTHISVASNUMBERALREADYEXISTSUPDATEIT":
                     label1.Text = "OPOZORILO";
                     pictureBox1.Image = Obderen.Properties.Resources.delivery128;
@@ -300,6 +301,42 @@ namespace Obderen
                     btnCancel.Visible = false;
                     label2.Text = Util.BreakText("Nepravilen način iskanja.");
                     label2.Tag = Util.BreakText("Nepravilen način iskanja.");
+                    break;
+
+                case "DBUPGRADEDETECTEDOLDPROGRAM":
+                    label1.Text = "OPOZORILO";
+                    pictureBox1.Image = Obderen.Properties.Resources.error_sign_128;
+                    label2.Font = label2F;
+                    btnCancel.Visible = false;
+                    label2.Text = "Podatkovna baza je novejša od programa.\nNamestite novejšo različico programa.";
+                    label2.Tag = "Podatkovna baza je novejša od programa.\nNamestite novejšo različico programa.";
+                    break;
+
+                case "DBUPDATE2":
+                    label1.Text = "VPRAŠANJE";
+                    pictureBox1.Image = Obderen.Properties.Resources.posodobitev_128;
+                    label2.Font = label2F;
+                    btnCancel.Visible = true;
+                    label2.Text = "Podatkovno bazo je treba nadgraditi.\nAli želite nadaljevati?";
+                    label2.Tag = "Podatkovno bazo je treba nadgraditi.\nAli želite nadaljevati?";
+                    break;
+
+                case "RECORDWASALREADYCHANGEDONTHEDATABASEBEFORESABINGTRYAGAIN":
+                    label1.Text = "OPOZORILO";
+                    pictureBox1.Image = Obderen.Properties.Resources.error_sign_128;
+                    label2.Font = label2F;
+                    btnCancel.Visible = false;
+                    label2.Text = "Zapis je bil pred shranjevanjem že spremenjen.\nPonovno odprite podatke in poskusite znova.";
+                    label2.Tag = "Zapis je bil pred shranjevanjem že spremenjen.\nPonovno odprite podatke in poskusite znova.";
+                    break;
+
+                case "CONNECTIONTIMELIMITREACHEDTRYAGAINPOLITE":
+                    label1.Text = "NAPAKA";
+                    pictureBox1.Image = Obderen.Properties.Resources.ErrorAccessingDatabase_128;
+                    label2.Font = label2F;
+                    btnCancel.Visible = false;
+                    label2.Text = "Povezava s podatkovno bazo je potekla.\nProsimo, poskusite znova.";
+                    label2.Tag = "Povezava s podatkovno bazo je potekla.\nProsimo, poskusite znova.";
                     break;
 
                 default:

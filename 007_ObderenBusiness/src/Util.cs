@@ -113,7 +113,7 @@ namespace Obderen.Business
             return a.Substring(0, maxLen);
         }
 
-        public static string BreakText(string txt, int maxLenStr, string delimiter = null)
+        public static string BreakText(string txt, int maxLenStr = 40, string delimiter = null)
         {
             var output = "";
             var strlen = 0;

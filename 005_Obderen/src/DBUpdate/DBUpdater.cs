@@ -1,5 +1,6 @@
 using Obderen.Contracts;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Obderen.Base.Manager;
@@ -19,6 +20,7 @@ namespace Obderen.DBUpdate
     public class DBUpdater
     {
         private IScript.DBProvider provider;
+        private readonly List<ScriptUpdatePackage> unconfirmed = new List<ScriptUpdatePackage>();
         public DBUpdater()
         {
             provider = IScript.DBProvider.SQLCompact;
@@ -36,7 +38,7 @@ namespace Obderen.DBUpdate
             // warned and -1 is returned instead of an update count.
             if (curDBVersion > assyVersion)
             {
-                LicenseMsgBox msgb = new LicenseMsgBox("DBUPGRADEDETECTEDOLDPROGRAM");
+                SystemMsgBox msgb = new SystemMsgBox("DBUPGRADEDETECTEDOLDPROGRAM");
                 msgb.ShowDialog();
                 return -1;
             }
@@ -95,7 +97,7 @@ namespace Obderen.DBUpdate
         /// </summary>
         private int UpdatePackets(ScriptUpdatePackage[] sups)
         {
-            LicenseMsgBox msgb = new LicenseMsgBox("DBUPDATE2");
+            SystemMsgBox msgb = new SystemMsgBox("DBUPDATE2");
             if (msgb.ShowDialog() != DialogResult.Yes)
                 return 0;
 
@@ -109,7 +111,7 @@ namespace Obderen.DBUpdate
                 // failure, so aa counts executed statements, not packages.
                 aa += i;
             }
-            ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Information, "Obderen (posodobitev baze)", "Nadgradnja podatkovne baze uspešno zaključena.",
+            ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Info, "Obderen (posodobitev baze)", "Nadgradnja podatkovne baze uspešno zaključena.",
                         "Nadgradnja zaključena. Izvršenih je bilo: " + aa + " posodobitev." + Environment.NewLine +
                         Environment.NewLine + "Podatkovno poročilo:" + Environment.NewLine + res); smb.ShowDialog();
             return aa;
@@ -166,9 +168,19 @@ namespace Obderen.DBUpdate
                         results += "RA: " + rv.ToString() + "\r\n";
                         i++;
                     }
-                    // The version row is saved before the commit; any failure in it leaves the
-                    // package unconfirmed.
-                    ConfirmDBVersion(sup);
+                    // The version rows are saved before the commit. A package run before the
+                    // version table exists (package 2.0.0.0 creates it) stays unconfirmed until a
+                    // later package finds the table and confirms it too.
+                    unconfirmed.Add(sup);
+                    try
+                    {
+                        unconfirmed.ForEach(ConfirmDBVersion);
+                        unconfirmed.Clear();
+                    }
+                    catch (Exception ex)
+                    {
+                        Program.log.Warning("UpdatePacket: version not confirmed yet " + sup.VersionStr, ex);
+                    }
                     mgr.Commit();
                     Program.log.Info("UpdatePacket :" + i.ToString() + "\n" + results);
                     return results;
@@ -177,7 +189,7 @@ namespace Obderen.DBUpdate
             catch (Exception ex)
             {
                 Program.log.Error("DBSQLUpdate:" + sql, ex);
-                ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Sorry, "Napaka pri podatkovni nadgradnji.",
+                ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Error, "Napaka pri podatkovni nadgradnji.",
                         "Napaka pri nadgradnji podatkovne baze.", "Podatkovno poročilo:" + Environment.NewLine + ex.Message); smb.ShowDialog();
                 // Only the manual recheck allows marking a failed package as applied.
                 if (allowConfirmOnError && MessageBox.Show("Potrditev (verzije) izvedene nadgradnje?", "Vprašanje",MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)

@@ -21,7 +21,7 @@ namespace Obderen.DataAccess
         /// </summary>
         public string GetConnectionString(string name)
         {
-            return Settings.Default.dbConnectionString.Replace("obsaren", "PASSWORD_PLACEHOLDER");
+            return Properties.Settings.Default.dbConnectionString.Replace("obsaren", "PASSWORD_PLACEHOLDER");
         }
 
         /// <summary>
@@ -45,14 +45,14 @@ namespace Obderen.DataAccess
     /// </summary>
     public class DbConnectionManagerSQL : IConnectionManager
     {
-        public DBProviderType DBProvider => DBProviderType.Sql;
+        public DBProviderType DBProvider => DBProviderType.MSSQLServer;
 
         /// <summary>
         /// The name argument is ignored, and the setting is returned unchanged.
         /// </summary>
         public string GetConnectionString(string name)
         {
-            return Settings.Default.dbConnectionStringSQL;
+            return Properties.Settings.Default.dbConnectionStringSQL;
         }
 
         public IDbConnection GetConnection()

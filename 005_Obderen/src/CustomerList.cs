@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Obderen.Contracts.Criteria;
+using Obderen.Contracts.NPoco;
+using Obderen.Data.DAL;
+
+namespace Obderen
+{
+    /// <summary>
+    /// The suppliers: searched, added, edited and deleted in the grid, written by Save.
+    /// </summary>
+    public class CustomerList : BaseForm
+    {
+        private TextBox tbSearch;
+        private Button btnSearch;
+        private DataGridView dgvCustomers;
+        private Button btnSave;
+
+        private BindingList<Customer> customers;
+        private readonly List<Customer> deletedCustomers = new List<Customer>();
+        private bool dataChanged;
+
+        public CustomerList()
+        {
+            InitializeComponent();
+        }
+
+        private void LoadCustomers()
+        {
+            customers = new BindingList<Customer>(new CustomerDal().GetList(new CustomerCriteria { SearchTxt = tbSearch.Text.Trim() }));
+            dgvCustomers.DataSource = customers;
+            deletedCustomers.Clear();
+            dataChanged = false;
+        }
+
+        private void SaveCustomers()
+        {
+            dgvCustomers.EndEdit();
+            foreach (var customer in customers)
+            {
+                customer.IsNewNP = customer.Id == 0;
+            }
+            new CustomerDal().SaveList(customers.ToList(), deletedCustomers);
+            LoadCustomers();
+        }
+
+        private void CustomerList_Load(object sender, EventArgs e)
+        {
+            LoadCustomers();
+        }
+
+        private void btnSearch_Click(object sender, EventArgs e)
+        {
+            LoadCustomers();
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            SaveCustomers();
+        }
+
+        private void dgvCustomers_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && dgvCustomers.Rows[e.RowIndex].DataBoundItem is Customer customer)
+            {
+                customer.IsDirtyNP = true;
+                dataChanged = true;
+            }
+        }
+
+        private void dgvCustomers_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
+        {
+            if (e.Row.DataBoundItem is Customer customer && customer.Id > 0)
+            {
+                deletedCustomers.Add(customer);
+            }
+            dataChanged = true;
+        }
+
+        private void CustomerList_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (!dataChanged)
+                return;
+            var answer = new SystemMsgBoxYNC("DataChangeSaveQuestion").ShowDialog();
+            if (answer == DialogResult.Yes)
+                SaveCustomers();
+            else if (answer == DialogResult.Cancel)
+                e.Cancel = true;
+        }
+
+        private static DataGridViewTextBoxColumn Column(string property, string header, int width)
+        {
+            return new DataGridViewTextBoxColumn { DataPropertyName = property, HeaderText = header, Name = property, Width = width };
+        }
+
+        private void InitializeComponent()
+        {
+            tbSearch = new TextBox();
+            btnSearch = new Button();
+            dgvCustomers = new DataGridView();
+            btnSave = new Button();
+            ((ISupportInitialize)dgvCustomers).BeginInit();
+            SuspendLayout();
+            tbSearch.Location = new Point(12, 14);
+            tbSearch.Name = "tbSearch";
+            tbSearch.Size = new Size(300, 20);
+            btnSearch.Location = new Point(318, 12);
+            btnSearch.Name = "btnSearch";
+            btnSearch.Size = new Size(90, 24);
+            btnSearch.Text = "Išči";
+            btnSearch.Click += new EventHandler(btnSearch_Click);
+            dgvCustomers.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            dgvCustomers.AutoGenerateColumns = false;
+            dgvCustomers.Columns.AddRange(new DataGridViewColumn[] {
+                Column("Name", "Naziv", 200), Column("Street", "Ulica", 160), Column("PostNumber", "Pošta", 60),
+                Column("City", "Kraj", 120), Column("TaxNumber", "Davčna številka", 100),
+                Column("Email", "E-pošta", 150), Column("Telephone", "Telefon", 100) });
+            dgvCustomers.Location = new Point(12, 42);
+            dgvCustomers.Name = "dgvCustomers";
+            dgvCustomers.Size = new Size(936, 440);
+            dgvCustomers.CellValueChanged += new DataGridViewCellEventHandler(dgvCustomers_CellValueChanged);
+            dgvCustomers.UserDeletingRow += new DataGridViewRowCancelEventHandler(dgvCustomers_UserDeletingRow);
+            btnSave.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            btnSave.Image = Properties.Resources.accept;
+            btnSave.ImageAlign = ContentAlignment.MiddleLeft;
+            btnSave.Location = new Point(828, 490);
+            btnSave.Name = "btnSave";
+            btnSave.Size = new Size(120, 36);
+            btnSave.Text = "Shrani";
+            btnSave.Click += new EventHandler(btnSave_Click);
+            ClientSize = new Size(960, 538);
+            Controls.Add(tbSearch);
+            Controls.Add(btnSearch);
+            Controls.Add(dgvCustomers);
+            Controls.Add(btnSave);
+            Name = "CustomerList";
+            StartPosition = FormStartPosition.CenterScreen;
+            Text = "Dobavitelji";
+            FormClosing += new FormClosingEventHandler(CustomerList_FormClosing);
+            Load += new EventHandler(CustomerList_Load);
+            ((ISupportInitialize)dgvCustomers).EndInit();
+            ResumeLayout(false);
+            PerformLayout();
+        }
+    }
+}

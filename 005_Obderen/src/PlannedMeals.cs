@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using Obderen.Contracts.Criteria;
+using Obderen.Contracts.NPoco;
+using Obderen.Data.DAL;
+
+namespace Obderen
+{
+    /// <summary>
+    /// The meals planned in a period and, for the selected one, its plan items: which menu, for
+    /// how many persons.
+    /// </summary>
+    public class PlannedMeals : BaseForm
+    {
+        private DateTimePicker dtpFrom;
+        private DateTimePicker dtpTo;
+        private Button btnShow;
+        private DataGridView dgvMeals;
+        private DataGridView dgvItems;
+        private Button btnSave;
+        private Button btnDelete;
+
+        private BindingList<PlannedMeal> plannedMeals;
+        private readonly Dictionary<PlannedMeal, List<PlanItem>> deletedItems = new Dictionary<PlannedMeal, List<PlanItem>>();
+
+        public PlannedMeals()
+        {
+            InitializeComponent();
+        }
+
+        private PlannedMeal SelectedMeal => dgvMeals.CurrentRow?.DataBoundItem as PlannedMeal;
+
+        private void LoadMeals()
+        {
+            plannedMeals = new BindingList<PlannedMeal>(new MealDal().GetPlannedMealList(new MealCriteria
+            {
+                DateFrom = dtpFrom.Value.Date,
+                DateTo = dtpTo.Value.Date.AddDays(1).AddTicks(-1)
+            }));
+            deletedItems.Clear();
+            dgvMeals.DataSource = plannedMeals;
+            ShowItems();
+        }
+
+        /// <summary>
+        /// The selected meal's plan items are read once and kept in its MealItems until saved.
+        /// </summary>
+        private void ShowItems()
+        {
+            var meal = SelectedMeal;
+            if (meal == null)
+            {
+                dgvItems.DataSource = null;
+                return;
+            }
+            if (meal.MealItems == null)
+            {
+                meal.MealItems = meal.Id > 0 ? new MealDal().GetPlanItemList(meal.Id) : new List<PlanItem>();
+                deletedItems[meal] = new List<PlanItem>();
+            }
+            dgvItems.DataSource = new BindingList<PlanItem>(meal.MealItems);
+        }
+
+        private void PlannedMeals_Load(object sender, EventArgs e)
+        {
+            var mealColumn = (DataGridViewComboBoxColumn)dgvMeals.Columns["MealId"];
+            mealColumn.DataSource = new GeneralDal<Meal>().GetList();
+            var menuColumn = (DataGridViewComboBoxColumn)dgvItems.Columns["MenuId"];
+            menuColumn.DataSource = new MenuDal().GetMenuList(new MenuCriteria());
+            LoadMeals();
+        }
+
+        private void btnShow_Click(object sender, EventArgs e)
+        {
+            LoadMeals();
+        }
+
+        private void dgvMeals_SelectionChanged(object sender, EventArgs e)
+        {
+            ShowItems();
+        }
+
+        private void dgvMeals_DefaultValuesNeeded(object sender, DataGridViewRowEventArgs e)
+        {
+            e.Row.Cells["Time"].Value = dtpFrom.Value.Date;
+        }
+
+        private void dgvMeals_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && dgvMeals.Rows[e.RowIndex].DataBoundItem is PlannedMeal meal)
+                meal.IsDirtyNP = true;
+        }
+
+        private void dgvItems_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && dgvItems.Rows[e.RowIndex].DataBoundItem is PlanItem item)
+                item.IsDirtyNP = true;
+        }
+
+        private void dgvItems_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
+        {
+            if (e.Row.DataBoundItem is PlanItem item && item.Id > 0)
+                deletedItems[SelectedMeal].Add(item);
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            dgvMeals.EndEdit();
+            dgvItems.EndEdit();
+            var dal = new MealDal();
+            foreach (var meal in plannedMeals)
+            {
+                if (meal.Id == 0 || meal.IsDirtyNP)
+                    dal.Save(meal);
+                if (meal.MealItems == null)
+                    continue;
+                foreach (var item in meal.MealItems)
+                {
+                    item.PlanId = meal.Id;
+                    item.IsNewNP = item.Id == 0;
+                }
+                dal.SaveList(meal.MealItems, deletedItems[meal]);
+            }
+            LoadMeals();
+        }
+
+        private void btnDelete_Click(object sender, EventArgs e)
+        {
+            var meal = SelectedMeal;
+            if (meal == null)
+                return;
+            if (meal.Id > 0)
+                new MealDal().DeletePlannedMealById(meal.Id);
+            LoadMeals();
+        }
+
+        private void InitializeComponent()
+        {
+            dtpFrom = new DateTimePicker();
+            dtpTo = new DateTimePicker();
+            btnShow = new Button();
+            dgvMeals = new DataGridView();
+            dgvItems = new DataGridView();
+            btnSave = new Button();
+            btnDelete = new Button();
+            ((ISupportInitialize)dgvMeals).BeginInit();
+            ((ISupportInitialize)dgvItems).BeginInit();
+            SuspendLayout();
+            dtpFrom.Format = DateTimePickerFormat.Short;
+            dtpFrom.Location = new Point(12, 12);
+            dtpFrom.Name = "dtpFrom";
+            dtpFrom.Size = new Size(110, 20);
+            dtpTo.Format = DateTimePickerFormat.Short;
+            dtpTo.Location = new Point(128, 12);
+            dtpTo.Name = "dtpTo";
+            dtpTo.Size = new Size(110, 20);
+            dtpTo.Value = DateTime.Today.AddDays(7);
+            btnShow.Location = new Point(244, 10);
+            btnShow.Name = "btnShow";
+            btnShow.Size = new Size(90, 24);
+            btnShow.Text = "Prikaži";
+            btnShow.Click += new EventHandler(btnShow_Click);
+            dgvMeals.AutoGenerateColumns = false;
+            dgvMeals.Columns.AddRange(new DataGridViewColumn[] {
+                new DataGridViewComboBoxColumn { DataPropertyName = "MealId", HeaderText = "Obrok", Name = "MealId", Width = 150, DisplayMember = "Name", ValueMember = "Id" },
+                new DataGridViewTextBoxColumn { DataPropertyName = "Time", HeaderText = "Čas", Name = "Time", Width = 130 },
+                new DataGridViewTextBoxColumn { DataPropertyName = "Quantity", HeaderText = "Količina", Name = "Quantity", Width = 80 },
+                new DataGridViewTextBoxColumn { DataPropertyName = "Description", HeaderText = "Opis", Name = "Description", Width = 200 } });
+            dgvMeals.Location = new Point(12, 40);
+            dgvMeals.MultiSelect = false;
+            dgvMeals.Name = "dgvMeals";
+            dgvMeals.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            dgvMeals.Size = new Size(620, 200);
+            dgvMeals.CellValueChanged += new DataGridViewCellEventHandler(dgvMeals_CellValueChanged);
+            dgvMeals.DefaultValuesNeeded += new DataGridViewRowEventHandler(dgvMeals_DefaultValuesNeeded);
+            dgvMeals.SelectionChanged += new EventHandler(dgvMeals_SelectionChanged);
+            dgvItems.AutoGenerateColumns = false;
+            dgvItems.Columns.AddRange(new DataGridViewColumn[] {
+                new DataGridViewComboBoxColumn { DataPropertyName = "MenuId", HeaderText = "Meni", Name = "MenuId", Width = 250, DisplayMember = "Name", ValueMember = "Id" },
+                new DataGridViewTextBoxColumn { DataPropertyName = "Persons", HeaderText = "Osebe", Name = "Persons", Width = 80 },
+                new DataGridViewTextBoxColumn { DataPropertyName = "Description", HeaderText = "Opis", Name = "Description", Width = 230 } });
+            dgvItems.Location = new Point(12, 248);
+            dgvItems.Name = "dgvItems";
+            dgvItems.Size = new Size(620, 180);
+            dgvItems.CellValueChanged += new DataGridViewCellEventHandler(dgvItems_CellValueChanged);
+            dgvItems.UserDeletingRow += new DataGridViewRowCancelEventHandler(dgvItems_UserDeletingRow);
+            btnDelete.Image = Properties.Resources.cross;
+            btnDelete.ImageAlign = ContentAlignment.MiddleLeft;
+            btnDelete.Location = new Point(12, 436);
+            btnDelete.Name = "btnDelete";
+            btnDelete.Size = new Size(150, 36);
+            btnDelete.Text = "Briši obrok";
+            btnDelete.Click += new EventHandler(btnDelete_Click);
+            btnSave.Image = Properties.Resources.accept;
+            btnSave.ImageAlign = ContentAlignment.MiddleLeft;
+            btnSave.Location = new Point(512, 436);
+            btnSave.Name = "btnSave";
+            btnSave.Size = new Size(120, 36);
+            btnSave.Text = "Shrani";
+            btnSave.Click += new EventHandler(btnSave_Click);
+            ClientSize = new Size(644, 484);
+            Controls.Add(dtpFrom);
+            Controls.Add(dtpTo);
+            Controls.Add(btnShow);
+            Controls.Add(dgvMeals);
+            Controls.Add(dgvItems);
+            Controls.Add(btnDelete);
+            Controls.Add(btnSave);
+            FormBorderStyle = FormBorderStyle.FixedSingle;
+            MaximizeBox = false;
+            Name = "PlannedMeals";
+            StartPosition = FormStartPosition.CenterScreen;
+            Text = "Načrtovani obroki";
+            Load += new EventHandler(PlannedMeals_Load);
+            ((ISupportInitialize)dgvMeals).EndInit();
+            ((ISupportInitialize)dgvItems).EndInit();
+            ResumeLayout(false);
+            PerformLayout();
+        }
+    }
+}
