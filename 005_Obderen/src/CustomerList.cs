@@ -18,6 +18,7 @@ namespace Obderen
         private TextBox tbSearch;
         private Button btnSearch;
         private DataGridView dgvCustomers;
+        private Button btnAdd;
         private Button btnSave;
 
         private BindingList<Customer> customers;
@@ -56,6 +57,17 @@ namespace Obderen
         private void btnSearch_Click(object sender, EventArgs e)
         {
             LoadCustomers();
+        }
+
+        /// <summary>
+        /// Rows are added here rather than in the grid's new row, which Mono's grid mishandles.
+        /// </summary>
+        private void btnAdd_Click(object sender, EventArgs e)
+        {
+            customers.Add(new Customer());
+            dataChanged = true;
+            dgvCustomers.CurrentCell = dgvCustomers.Rows[dgvCustomers.Rows.Count - 1].Cells[0];
+            dgvCustomers.Focus();
         }
 
         private void btnSave_Click(object sender, EventArgs e)
@@ -102,6 +114,7 @@ namespace Obderen
             tbSearch = new TextBox();
             btnSearch = new Button();
             dgvCustomers = new DataGridView();
+            btnAdd = new Button();
             btnSave = new Button();
             ((ISupportInitialize)dgvCustomers).BeginInit();
             SuspendLayout();
@@ -113,6 +126,7 @@ namespace Obderen
             btnSearch.Size = new Size(90, 24);
             btnSearch.Text = "Išči";
             btnSearch.Click += new EventHandler(btnSearch_Click);
+            dgvCustomers.AllowUserToAddRows = false;
             dgvCustomers.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             dgvCustomers.AutoGenerateColumns = false;
             dgvCustomers.Columns.AddRange(new DataGridViewColumn[] {
@@ -124,6 +138,12 @@ namespace Obderen
             dgvCustomers.Size = new Size(936, 440);
             dgvCustomers.CellValueChanged += new DataGridViewCellEventHandler(dgvCustomers_CellValueChanged);
             dgvCustomers.UserDeletingRow += new DataGridViewRowCancelEventHandler(dgvCustomers_UserDeletingRow);
+            btnAdd.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            btnAdd.Location = new Point(12, 490);
+            btnAdd.Name = "btnAdd";
+            btnAdd.Size = new Size(120, 36);
+            btnAdd.Text = "Dodaj";
+            btnAdd.Click += new EventHandler(btnAdd_Click);
             btnSave.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             btnSave.Image = Properties.Resources.accept;
             btnSave.ImageAlign = ContentAlignment.MiddleLeft;
@@ -136,6 +156,7 @@ namespace Obderen
             Controls.Add(tbSearch);
             Controls.Add(btnSearch);
             Controls.Add(dgvCustomers);
+            Controls.Add(btnAdd);
             Controls.Add(btnSave);
             Name = "CustomerList";
             StartPosition = FormStartPosition.CenterScreen;

@@ -20,6 +20,10 @@ namespace Obderen
         private Button btnShow;
         private DataGridView dgvMeals;
         private DataGridView dgvItems;
+        private ComboBox cbMeal;
+        private Button btnAddMeal;
+        private ComboBox cbMenu;
+        private Button btnAddItem;
         private Button btnSave;
         private Button btnDelete;
 
@@ -66,10 +70,8 @@ namespace Obderen
 
         private void PlannedMeals_Load(object sender, EventArgs e)
         {
-            var mealColumn = (DataGridViewComboBoxColumn)dgvMeals.Columns["MealId"];
-            mealColumn.DataSource = new GeneralDal<Meal>().GetList();
-            var menuColumn = (DataGridViewComboBoxColumn)dgvItems.Columns["MenuId"];
-            menuColumn.DataSource = new MenuDal().GetMenuList(new MenuCriteria());
+            cbMeal.DataSource = new GeneralDal<Meal>().GetList();
+            cbMenu.DataSource = new MenuDal().GetMenuList(new MenuCriteria());
             LoadMeals();
         }
 
@@ -83,9 +85,30 @@ namespace Obderen
             ShowItems();
         }
 
-        private void dgvMeals_DefaultValuesNeeded(object sender, DataGridViewRowEventArgs e)
+        /// <summary>
+        /// Rows are added here, the meal or menu chosen beside the button, rather than in the
+        /// grids' new row and combo cells, which Mono's grid mishandles.
+        /// </summary>
+        private void btnAddMeal_Click(object sender, EventArgs e)
         {
-            e.Row.Cells["Time"].Value = dtpFrom.Value.Date;
+            if (!(cbMeal.SelectedItem is Meal meal))
+                return;
+            plannedMeals.Add(new PlannedMeal
+            {
+                MealId = meal.Id,
+                MealName = meal.Name,
+                Time = dtpFrom.Value.Date.AddHours(meal.Hour ?? 0).AddMinutes(meal.Minutes ?? 0)
+            });
+            dgvMeals.CurrentCell = dgvMeals.Rows[dgvMeals.Rows.Count - 1].Cells["Time"];
+        }
+
+        private void btnAddItem_Click(object sender, EventArgs e)
+        {
+            if (cbMenu.SelectedItem is Contracts.NPoco.Menu menu && dgvItems.DataSource is BindingList<PlanItem> items)
+            {
+                items.Add(new PlanItem { MenuId = menu.Id, MenuName = menu.Name, MenuPersons = menu.Persons, Persons = menu.Persons });
+                dgvItems.CurrentCell = dgvItems.Rows[dgvItems.Rows.Count - 1].Cells["Persons"];
+            }
         }
 
         private void dgvMeals_CellValueChanged(object sender, DataGridViewCellEventArgs e)
@@ -144,6 +167,10 @@ namespace Obderen
             btnShow = new Button();
             dgvMeals = new DataGridView();
             dgvItems = new DataGridView();
+            cbMeal = new ComboBox();
+            btnAddMeal = new Button();
+            cbMenu = new ComboBox();
+            btnAddItem = new Button();
             btnSave = new Button();
             btnDelete = new Button();
             ((ISupportInitialize)dgvMeals).BeginInit();
@@ -163,9 +190,10 @@ namespace Obderen
             btnShow.Size = new Size(90, 24);
             btnShow.Text = "Prikaži";
             btnShow.Click += new EventHandler(btnShow_Click);
+            dgvMeals.AllowUserToAddRows = false;
             dgvMeals.AutoGenerateColumns = false;
             dgvMeals.Columns.AddRange(new DataGridViewColumn[] {
-                new DataGridViewComboBoxColumn { DataPropertyName = "MealId", HeaderText = "Obrok", Name = "MealId", Width = 150, DisplayMember = "Name", ValueMember = "Id" },
+                new DataGridViewTextBoxColumn { DataPropertyName = "MealName", HeaderText = "Obrok", Name = "MealName", Width = 150, ReadOnly = true },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Time", HeaderText = "Čas", Name = "Time", Width = 130 },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Quantity", HeaderText = "Količina", Name = "Quantity", Width = 80 },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Description", HeaderText = "Opis", Name = "Description", Width = 200 } });
@@ -175,11 +203,11 @@ namespace Obderen
             dgvMeals.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             dgvMeals.Size = new Size(620, 200);
             dgvMeals.CellValueChanged += new DataGridViewCellEventHandler(dgvMeals_CellValueChanged);
-            dgvMeals.DefaultValuesNeeded += new DataGridViewRowEventHandler(dgvMeals_DefaultValuesNeeded);
             dgvMeals.SelectionChanged += new EventHandler(dgvMeals_SelectionChanged);
+            dgvItems.AllowUserToAddRows = false;
             dgvItems.AutoGenerateColumns = false;
             dgvItems.Columns.AddRange(new DataGridViewColumn[] {
-                new DataGridViewComboBoxColumn { DataPropertyName = "MenuId", HeaderText = "Meni", Name = "MenuId", Width = 250, DisplayMember = "Name", ValueMember = "Id" },
+                new DataGridViewTextBoxColumn { DataPropertyName = "MenuName", HeaderText = "Meni", Name = "MenuName", Width = 250, ReadOnly = true },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Persons", HeaderText = "Osebe", Name = "Persons", Width = 80 },
                 new DataGridViewTextBoxColumn { DataPropertyName = "Description", HeaderText = "Opis", Name = "Description", Width = 230 } });
             dgvItems.Location = new Point(12, 248);
@@ -187,6 +215,26 @@ namespace Obderen
             dgvItems.Size = new Size(620, 180);
             dgvItems.CellValueChanged += new DataGridViewCellEventHandler(dgvItems_CellValueChanged);
             dgvItems.UserDeletingRow += new DataGridViewRowCancelEventHandler(dgvItems_UserDeletingRow);
+            cbMeal.DisplayMember = "Name";
+            cbMeal.DropDownStyle = ComboBoxStyle.DropDownList;
+            cbMeal.Location = new Point(390, 11);
+            cbMeal.Name = "cbMeal";
+            cbMeal.Size = new Size(126, 21);
+            btnAddMeal.Location = new Point(522, 10);
+            btnAddMeal.Name = "btnAddMeal";
+            btnAddMeal.Size = new Size(110, 24);
+            btnAddMeal.Text = "Dodaj obrok";
+            btnAddMeal.Click += new EventHandler(btnAddMeal_Click);
+            cbMenu.DisplayMember = "Name";
+            cbMenu.DropDownStyle = ComboBoxStyle.DropDownList;
+            cbMenu.Location = new Point(168, 443);
+            cbMenu.Name = "cbMenu";
+            cbMenu.Size = new Size(200, 21);
+            btnAddItem.Location = new Point(374, 436);
+            btnAddItem.Name = "btnAddItem";
+            btnAddItem.Size = new Size(110, 36);
+            btnAddItem.Text = "Dodaj meni";
+            btnAddItem.Click += new EventHandler(btnAddItem_Click);
             btnDelete.Image = Properties.Resources.cross;
             btnDelete.ImageAlign = ContentAlignment.MiddleLeft;
             btnDelete.Location = new Point(12, 436);
@@ -207,6 +255,10 @@ namespace Obderen
             Controls.Add(btnShow);
             Controls.Add(dgvMeals);
             Controls.Add(dgvItems);
+            Controls.Add(cbMeal);
+            Controls.Add(btnAddMeal);
+            Controls.Add(cbMenu);
+            Controls.Add(btnAddItem);
             Controls.Add(btnDelete);
             Controls.Add(btnSave);
             FormBorderStyle = FormBorderStyle.FixedSingle;

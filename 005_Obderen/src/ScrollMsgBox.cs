@@ -54,11 +54,13 @@ namespace Obderen
             tbText.ReadOnly = true;
             tbText.ScrollBars = ScrollBars.Both;
             tbText.Size = new Size(460, 250);
+            tbText.TabIndex = 1;
             btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             btnOK.Image = Properties.Resources.accept;
             btnOK.Location = new Point(372, 312);
             btnOK.Name = "btnOK";
             btnOK.Size = new Size(100, 34);
+            btnOK.TabIndex = 0;
             btnOK.Text = "V redu";
             btnOK.Click += new EventHandler(btnOK_Click);
             AcceptButton = btnOK;
