@@ -2,9 +2,11 @@ using System;
 using System.Drawing;
 using System.Net;
 using System.Windows.Forms;
+using Obderen.Business;
 using Obderen.Business.Settings;
 using Obderen.DBUpdate;
 using Obderen.Settings;
+using ObsaRen.Updater;
 
 namespace Obderen
 {
@@ -36,6 +38,11 @@ namespace Obderen
         {
             hasInternetConnection = HostResolves(licensingHost);
 
+            if (GlobalSettings.appSettings.EnableAutoUpdater)
+            {
+                CheckForNewVersion();
+            }
+
             if (GlobalSettings.appSettings.EnableShortcutsTop)
             {
                 new ShortcutsTop().Show(this);
@@ -43,6 +50,43 @@ namespace Obderen
             if (DateTime.ParseExact(GlobalSettings.appSettings.DontShowSubRenewalUntil, "yyyyMMdd", null) < DateTime.Today)
             {
                 new SubscriptionRenewal().Show(this);
+            }
+        }
+
+        /// <summary>
+        /// Asks the licensing service for a newer version and downloads it (after asking, when the
+        /// settings say so); the download leaves temp\__newVerInfo.bin, and ApplyUpdate.exe puts
+        /// the files in place at the next start. A failing check is logged, not shown.
+        /// </summary>
+        private static void CheckForNewVersion()
+        {
+            var settings = GlobalSettings.appSettings;
+            var licence = License.Current;
+            try
+            {
+                var found = (UpdateRet)ObsaRen.Updater.Update.CheckForNewVersion(settings.UseBetaChannel, Application.StartupPath,
+                    GlobalSettings.AppVersion, licence.SerialNumber, licence.Gid, licence.LicenceVersion);
+                Program.log.Info("AutoUpdater: the update check answered " + found);
+                if (found != UpdateRet.NewVersionAvailable)
+                    return;
+                if (settings.ConfirmBeforeAutoUpdateFileTranfer
+                    && MessageBox.Show("Na voljo je nova različica programa. Jo prenesem?", "Obderen posodobitev",
+                        MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                    return;
+                var update = new ObsaRen.Updater.Update(true, Application.StartupPath, null, GlobalSettings.AppVersion,
+                    licence.SerialNumber, licence.Gid, licence.LicenceVersion);
+                update.UpdateProgress += (s, e) =>
+                {
+                    if (e.Type == UpdateProgressType.CompletedOK)
+                        Program.log.Info("AutoUpdater: the new version is downloaded; it is applied at the next start");
+                    else if (e.Type == UpdateProgressType.Error)
+                        Program.log.Error("AutoUpdater: " + e.Msg + " " + e.Exc);
+                };
+                update.StartUpdate(settings.UseBetaChannel);
+            }
+            catch (Exception ex)
+            {
+                Program.log.Error("AutoUpdater: the update check failed", ex);
             }
         }
 

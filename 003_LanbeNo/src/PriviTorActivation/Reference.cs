@@ -257,7 +257,7 @@ namespace LanbeNo.PriviTorActivation {
         /// <remarks/>
         [global::System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/ISimpleLicence/CheckForUpdates", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=global::System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=global::System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
-        public PriviTorUpdateType CheckForUpdates([System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string appVer, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string incSerialNumber, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string guid, int licVer, [System.Xml.Serialization.XmlIgnoreAttribute()] bool licVerSpecified, int applicationType, [System.Xml.Serialization.XmlIgnoreAttribute()] bool applicationTypeSpecified) {
+        public PriviTorUpdateType CheckForUpdates([System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string appVer, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string incSerialNumber, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string guid, int licVer, [System.Xml.Serialization.XmlIgnoreAttribute()] bool licVerSpecified, int applicationType, [System.Xml.Serialization.XmlIgnoreAttribute()] bool applicationTypeSpecified, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string application = null) {
             object[] results = this.Invoke("CheckForUpdates", new object[] {
                         appVer,
                         incSerialNumber,
@@ -265,7 +265,8 @@ namespace LanbeNo.PriviTorActivation {
                         licVer,
                         licVerSpecified,
                         applicationType,
-                        applicationTypeSpecified});
+                        applicationTypeSpecified,
+                        application});
             return ((PriviTorUpdateType)(results[0]));
         }
         
@@ -294,23 +295,6 @@ namespace LanbeNo.PriviTorActivation {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 this.CheckForUpdatesCompleted(this, new CheckForUpdatesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
-        }
-        
-        /// <remarks/>
-        [global::System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/ISimpleLicence/CheckForUpdates", RequestElementName="CheckForUpdates", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=global::System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=global::System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-        [global::System.Web.Services.WebMethodAttribute(MessageName="CheckForUpdates1")]
-        [return: System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
-        public PriviTorUpdateType CheckForUpdates([System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string appVer, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string incSerialNumber, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string guid, int licVer, [System.Xml.Serialization.XmlIgnoreAttribute()] bool licVerSpecified, int applicationType, [System.Xml.Serialization.XmlIgnoreAttribute()] bool applicationTypeSpecified, [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)] string application) {
-            object[] results = this.Invoke("CheckForUpdates1", new object[] {
-                        appVer,
-                        incSerialNumber,
-                        guid,
-                        licVer,
-                        licVerSpecified,
-                        applicationType,
-                        applicationTypeSpecified,
-                        application});
-            return ((PriviTorUpdateType)(results[0]));
         }
         
         /// <remarks/>
