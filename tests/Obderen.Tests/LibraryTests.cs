@@ -125,6 +125,7 @@ namespace Obderen.Tests
             Assert.True(SelectLanguage.CheckFileDownload("/Obderen.exe"));
             Assert.True(SelectLanguage.CheckFileDownload("/help.chm"));
             Assert.True(SelectLanguage.CheckFileDownload("/Resources/de/Obderen.resources.dll"));
+            Assert.False(SelectLanguage.CheckFileDownload("/Resources/sl/Obderen.resources.dll"));
             SelectLanguage.AddLanguageManual("");
             Assert.True(SelectLanguage.CheckFileDownload("/Resources/sl/Obderen.resources.dll"));
             Assert.True(SelectLanguage.CheckFileDownload("/Resources/en/Obderen.resources.dll"));
