@@ -155,8 +155,12 @@ namespace Obderen
             var meal = SelectedMeal;
             if (meal == null)
                 return;
-            if (meal.Id > 0)
-                new MealDal().DeletePlannedMealById(meal.Id);
+            if (meal.Id == 0)
+            {
+                plannedMeals.Remove(meal);
+                return;
+            }
+            new MealDal().DeletePlannedMealById(meal.Id);
             LoadMeals();
         }
 
