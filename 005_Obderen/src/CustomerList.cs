@@ -22,7 +22,7 @@ namespace Obderen
         private Button btnSave;
 
         private BindingList<Customer> customers;
-        private readonly List<Customer> deletedCustomers = new List<Customer>();
+        private List<Customer> loadedCustomers;
         private bool dataChanged;
 
         public CustomerList()
@@ -32,11 +32,17 @@ namespace Obderen
 
         private void LoadCustomers()
         {
-            customers = new BindingList<Customer>(new CustomerDal().GetList(new CustomerCriteria { SearchTxt = tbSearch.Text.Trim() }));
+            loadedCustomers = new CustomerDal().GetList(new CustomerCriteria { SearchTxt = tbSearch.Text.Trim() });
+            customers = new BindingList<Customer>(loadedCustomers.ToList());
             dgvCustomers.DataSource = customers;
-            deletedCustomers.Clear();
             dataChanged = false;
         }
+
+        /// <summary>
+        /// The loaded suppliers whose rows the grid deleted: it only takes them out of the list
+        /// (Mono's grid raises no UserDeletingRow).
+        /// </summary>
+        private List<Customer> DeletedCustomers => loadedCustomers.Where(x => !customers.Contains(x)).ToList();
 
         private void SaveCustomers()
         {
@@ -45,7 +51,7 @@ namespace Obderen
             {
                 customer.IsNewNP = customer.Id == 0;
             }
-            new CustomerDal().SaveList(customers.ToList(), deletedCustomers);
+            new CustomerDal().SaveList(customers.ToList(), DeletedCustomers);
             LoadCustomers();
         }
 
@@ -84,18 +90,9 @@ namespace Obderen
             }
         }
 
-        private void dgvCustomers_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
-        {
-            if (e.Row.DataBoundItem is Customer customer && customer.Id > 0)
-            {
-                deletedCustomers.Add(customer);
-            }
-            dataChanged = true;
-        }
-
         private void CustomerList_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!dataChanged)
+            if (!dataChanged && DeletedCustomers.Count == 0)
                 return;
             var answer = new SystemMsgBoxYNC("DataChangeSaveQuestion").ShowDialog();
             if (answer == DialogResult.Yes)
@@ -137,7 +134,6 @@ namespace Obderen
             dgvCustomers.Name = "dgvCustomers";
             dgvCustomers.Size = new Size(936, 440);
             dgvCustomers.CellValueChanged += new DataGridViewCellEventHandler(dgvCustomers_CellValueChanged);
-            dgvCustomers.UserDeletingRow += new DataGridViewRowCancelEventHandler(dgvCustomers_UserDeletingRow);
             btnAdd.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             btnAdd.Location = new Point(12, 490);
             btnAdd.Name = "btnAdd";

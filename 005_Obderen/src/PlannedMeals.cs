@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Obderen.Contracts.Criteria;
 using Obderen.Contracts.NPoco;
@@ -28,14 +29,17 @@ namespace Obderen
         private Button btnDelete;
 
         private BindingList<PlannedMeal> plannedMeals;
-        private readonly Dictionary<PlannedMeal, List<PlanItem>> deletedItems = new Dictionary<PlannedMeal, List<PlanItem>>();
+        private readonly Dictionary<PlannedMeal, List<PlanItem>> loadedItems = new Dictionary<PlannedMeal, List<PlanItem>>();
 
         public PlannedMeals()
         {
             InitializeComponent();
         }
 
-        private PlannedMeal SelectedMeal => dgvMeals.CurrentRow?.DataBoundItem as PlannedMeal;
+        /// <summary>
+        /// The selected row's meal: Mono's grid leaves CurrentRow where it was on a row-header click.
+        /// </summary>
+        private PlannedMeal SelectedMeal => dgvMeals.SelectedRows.Cast<DataGridViewRow>().FirstOrDefault()?.DataBoundItem as PlannedMeal;
 
         private void LoadMeals()
         {
@@ -44,13 +48,14 @@ namespace Obderen
                 DateFrom = dtpFrom.Value.Date,
                 DateTo = dtpTo.Value.Date.AddDays(1).AddTicks(-1)
             }));
-            deletedItems.Clear();
+            loadedItems.Clear();
             dgvMeals.DataSource = plannedMeals;
             ShowItems();
         }
 
         /// <summary>
-        /// The selected meal's plan items are read once and kept in its MealItems until saved.
+        /// The selected meal's plan items are read once and kept in its MealItems until saved; those
+        /// read and no longer there were deleted in the grid (Mono's grid raises no UserDeletingRow).
         /// </summary>
         private void ShowItems()
         {
@@ -63,7 +68,7 @@ namespace Obderen
             if (meal.MealItems == null)
             {
                 meal.MealItems = meal.Id > 0 ? new MealDal().GetPlanItemList(meal.Id) : new List<PlanItem>();
-                deletedItems[meal] = new List<PlanItem>();
+                loadedItems[meal] = meal.MealItems.ToList();
             }
             dgvItems.DataSource = new BindingList<PlanItem>(meal.MealItems);
         }
@@ -123,12 +128,6 @@ namespace Obderen
                 item.IsDirtyNP = true;
         }
 
-        private void dgvItems_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
-        {
-            if (e.Row.DataBoundItem is PlanItem item && item.Id > 0)
-                deletedItems[SelectedMeal].Add(item);
-        }
-
         private void btnSave_Click(object sender, EventArgs e)
         {
             dgvMeals.EndEdit();
@@ -145,7 +144,7 @@ namespace Obderen
                     item.PlanId = meal.Id;
                     item.IsNewNP = item.Id == 0;
                 }
-                dal.SaveList(meal.MealItems, deletedItems[meal]);
+                dal.SaveList(meal.MealItems, loadedItems[meal].Except(meal.MealItems).ToList());
             }
             LoadMeals();
         }
@@ -195,6 +194,7 @@ namespace Obderen
             btnShow.Text = "Prikaži";
             btnShow.Click += new EventHandler(btnShow_Click);
             dgvMeals.AllowUserToAddRows = false;
+            dgvMeals.AllowUserToDeleteRows = false;
             dgvMeals.AutoGenerateColumns = false;
             dgvMeals.Columns.AddRange(new DataGridViewColumn[] {
                 new DataGridViewTextBoxColumn { DataPropertyName = "MealName", HeaderText = "Obrok", Name = "MealName", Width = 150, ReadOnly = true },
@@ -218,7 +218,6 @@ namespace Obderen
             dgvItems.Name = "dgvItems";
             dgvItems.Size = new Size(620, 180);
             dgvItems.CellValueChanged += new DataGridViewCellEventHandler(dgvItems_CellValueChanged);
-            dgvItems.UserDeletingRow += new DataGridViewRowCancelEventHandler(dgvItems_UserDeletingRow);
             cbMeal.DisplayMember = "Name";
             cbMeal.DropDownStyle = ComboBoxStyle.DropDownList;
             cbMeal.Location = new Point(390, 11);

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Obderen.Contracts.Criteria;
 using Obderen.Contracts.NPoco;
 using Obderen.Data;
 using Obderen.Data.DAL;
 using Xunit;
+using WinForms = System.Windows.Forms;
 
 namespace Obderen.Tests
 {
@@ -272,6 +274,89 @@ namespace Obderen.Tests
             var rows = new Calculation().Calculate(day, day.AddDays(1).AddTicks(-1));
             Assert.Equal(new[] { "Mleko 2 l", "Moka 5 kg" }, rows.Select(x => $"{x.Ingredient} {x.Quantity:0.##} {x.Unit}"));
             Assert.Empty(new Calculation().Calculate(day.AddDays(2), day.AddDays(3)));
+        }
+
+        /// <summary>
+        /// A user's click on a row's header, as the grid takes it.
+        /// </summary>
+        private static void ClickRowHeader(WinForms.DataGridView grid, int row)
+        {
+            var header = grid.GetCellDisplayRectangle(-1, row, false);
+            var click = new WinForms.MouseEventArgs(WinForms.MouseButtons.Left, 1, header.X + 5, header.Y + 5, 0);
+            CallGrid(grid, "OnMouseDown", click);
+            CallGrid(grid, "OnMouseUp", click);
+        }
+
+        private static void PressDelete(WinForms.DataGridView grid)
+        {
+            CallGrid(grid, "ProcessDataGridViewKey", new WinForms.KeyEventArgs(WinForms.Keys.Delete));
+        }
+
+        private static void CallGrid(WinForms.DataGridView grid, string method, EventArgs e)
+        {
+            typeof(WinForms.DataGridView).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null)
+                .Invoke(grid, new object[] { e });
+        }
+
+        private static WinForms.DataGridView Grid(WinForms.Form form, string name)
+        {
+            return (WinForms.DataGridView)form.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void ASupplierDeletedInTheGridIsAskedAboutAndDeletedOnClosing()
+        {
+            new CustomerDal().SaveList(new List<Customer> { NewCustomer("Mlekarna Bled", null, "Bled"), NewCustomer("Pekarna Kranj", null, "Kranj") }, new List<Customer>());
+            var form = new CustomerList();
+            form.Show();
+            var grid = Grid(form, "dgvCustomers");
+            ClickRowHeader(grid, 1);
+            PressDelete(grid);
+            Assert.Equal(1, grid.Rows.Count);
+
+            using (var clicker = new DialogClicker("btnYes"))
+            {
+                form.Close();
+                Assert.Equal(new[] { "SystemMsgBoxYNC" }, clicker.Seen);
+            }
+            Assert.Equal(new[] { "Mlekarna Bled" }, new CustomerDal().GetList(new CustomerCriteria()).Select(x => x.Name));
+        }
+
+        [Fact]
+        public void PlannedMealsActOnTheMealSelectedByItsRowHeader()
+        {
+            var i = SeedIngredients();
+            var palacinke = SeedMenu("Palačinke", 4, (i["Moka"], 0.5m));
+            var kruh = SeedMenu("Kruh", 2, (i["Moka"], 1m));
+            var zajtrk = new Meal { Name = "Zajtrk" };
+            var kosilo = new Meal { Name = "Kosilo" };
+            new GeneralDal<Meal>().Save(zajtrk);
+            new GeneralDal<Meal>().Save(kosilo);
+            var morning = SeedPlannedMeal(zajtrk, DateTime.Today.AddHours(7), (kruh, 2m));
+            var noon = SeedPlannedMeal(kosilo, DateTime.Today.AddHours(12), (palacinke, 8m), (kruh, 3m));
+            var dal = new MealDal();
+
+            using (var form = new PlannedMeals())
+            {
+                form.Show();
+                var meals = Grid(form, "dgvMeals");
+                var items = Grid(form, "dgvItems");
+                ClickRowHeader(meals, 1);
+                Assert.Equal(new[] { "Palačinke", "Kruh" }, items.Rows.Cast<WinForms.DataGridViewRow>().Select(x => ((PlanItem)x.DataBoundItem).MenuName));
+                PressDelete(meals);
+                Assert.Equal(2, meals.Rows.Count);
+
+                ClickRowHeader(items, 0);
+                PressDelete(items);
+                ((WinForms.Button)form.Controls.Find("btnSave", true).Single()).PerformClick();
+                Assert.Equal(new[] { "Kruh" }, dal.GetPlanItemList(noon.Id).Select(x => x.MenuName));
+                Assert.Single(dal.GetPlanItemList(morning.Id));
+
+                ClickRowHeader(meals, 1);
+                ((WinForms.Button)form.Controls.Find("btnDelete", true).Single()).PerformClick();
+            }
+            Assert.Equal(new[] { "Zajtrk" }, dal.GetPlannedMealList(new MealCriteria()).Select(x => x.MealName));
+            Assert.Single(dal.GetPlanItemList(morning.Id));
         }
 
         [Fact]
