@@ -42,7 +42,7 @@ namespace Obderen
         /// The loaded suppliers whose rows the grid deleted: it only takes them out of the list
         /// (Mono's grid raises no UserDeletingRow).
         /// </summary>
-        private List<Customer> DeletedCustomers => loadedCustomers.Where(x => !customers.Contains(x)).ToList();
+        private List<Customer> DeletedCustomers => loadedCustomers.Except(customers).ToList();
 
         private void SaveCustomers()
         {
