@@ -11,7 +11,7 @@ namespace update
 
         /// <summary>
         /// This field hides the inherited Form.Text, so Text and this.Text inside this class mean
-        /// this string, not the window caption.
+        /// this string, the message, not the window caption (base.Text).
         /// </summary>
         string Text;
         
@@ -135,7 +135,8 @@ namespace update
         {
             // The label inherits this colour; the buttons get their own colours below.
             ForeColor = Color.White;
-            this.Text = HeaderText;
+            base.Text = HeaderText;
+            this.Text = Text;
 
             Label1.Text = Text;
             
@@ -152,6 +153,8 @@ namespace update
             }
             OK_Button.ForeColor = okTextColor;
             Cancel_Button.ForeColor = cancelTextColor;
+            OK_Button.Text = OKtext;
+            Cancel_Button.Text = CancelText;
             return ShowDialog();
         }
 

@@ -52,9 +52,9 @@ namespace update
 			public ulong filelength;
 		}
 
-		private const string httpRootPath1 = "http://updates.example/posodobitev/";
+		private const string httpRootPath1 = "https://updates.example/posodobitev/";
 
-		private const string httpRootPath1Sql = "http://updates.example/posodobitev/";
+		private const string httpRootPath1Sql = "https://updates.example/posodobitev/";
 
 		private const string httpVersionFile = "/v.txt";
 
@@ -323,7 +323,7 @@ namespace update
 			Text = "Obderen posodobitev";
 			Label3.Text = "Velikost datoteke: " + Conversions.ToString(Math.Round((double)length / 1024.0, 2)) + " KB";
 			Label5.Text = "Prenašanje: " + fileName;
-			Label4.Text = "Prenešeno " + Conversions.ToString(Math.Round((double)position / 1024.0, 2)) + " KB od skupaj " + Conversions.ToString(Math.Round((double)length / 1024.0, 2)) + " KB (" + Conversions.ToString(ProgressBar1.Value) + "%)";
+			Label4.Text = "Prenešeno " + Conversions.ToString(Math.Round((double)position / 1024.0, 2)) + " KB od skupaj " + Conversions.ToString(Math.Round((double)length / 1024.0, 2)) + " KB (" + Conversions.ToString(percent) + "%)";
 			if (speed == -1.0)
 			{
 				Label2.Text = "Hitrost: izračunavanje...";
@@ -439,6 +439,7 @@ namespace update
 			{
 				ProjectData.SetProjectError(projectError5);
 				Exception ex5 = projectError5;
+				MessageBox.Show(ex5.Message + "\r\n\r\nPosodobitev se bo nadaljevala brez izdelane varnostne kopije.", "Napaka pri izdelavi varnostne kopije", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				ProjectData.ClearProjectError();
 			}
 			if (!StartFromSimpleShop)
@@ -521,6 +522,7 @@ namespace update
 			checked
 			{
 				int i3 = 0;
+				HttpWebResponse httpWebResponse = null;
 				try
 				{
 					int num = startFileIndex;
@@ -553,7 +555,7 @@ namespace update
 							httpWebRequest.Timeout = -1;
 							timeoutCount = 0;
 							TimerTimeout.Start();
-							HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+							httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 							TimerTimeout.Stop();
 							long contentLength = httpWebResponse.ContentLength;
 							if (!StartFromSimpleShop)
@@ -584,7 +586,7 @@ namespace update
 								{
 									if (BackgroundWorker1.CancellationPending)
 									{
-										break;
+										return false;
 									}
 									stopwatch.Start();
 									byte[] array3 = new byte[4096];
@@ -637,6 +639,10 @@ namespace update
 					ProjectData.SetProjectError(projectError);
 					WebException ex = projectError;
 					TimerTimeout.Stop();
+					if (httpWebResponse != null)
+					{
+						httpWebResponse.Close();
+					}
 					totalDownloadFilesContentRetryCount++;
 					if (totalDownloadFilesContentRetryCount > 10)
 					{
@@ -752,9 +758,9 @@ namespace update
 		{
 			new Random();
 			Microsoft.VisualBasic.VBMath.Randomize();
-			httpRootPath = "http://updates.example/posodobitev/";
+			httpRootPath = "https://updates.example/posodobitev/";
 			rbServer1.Checked = true;
-			httpRootPathSql = "http://updates.example/posodobitev/";
+			httpRootPathSql = "https://updates.example/posodobitev/";
 			rbServer1sql.Checked = false;
 			if (!Information.IsNothing(culture))
 			{
@@ -1009,7 +1015,7 @@ namespace update
 						rbServer2.Checked = false;
 						rbServer1sql.Checked = false;
 						rbServer2sql.Checked = false;
-						if (Operators.CompareString(httpRootPathSql, "http://updates.example/posodobitev/", TextCompare: false) == 0)
+						if (Operators.CompareString(httpRootPathSql, "https://updates.example/posodobitev/", TextCompare: false) == 0)
 						{
 							rbServer1sql.Checked = true;
 						}
@@ -1046,7 +1052,7 @@ namespace update
 								{
 									versionRTF.Add(text, updateTextInfo);
 								}
-								else
+								else if (!StartFromSimpleShop)
 								{
 									HideRTFBox();
 								}
@@ -1289,6 +1295,7 @@ namespace update
 						text = (UseEncoding.Equals("ASCII") ? Encoding.ASCII.GetString(buffer, 0, num) : (UseEncoding.Equals("UTF-8") ? Encoding.UTF8.GetString(buffer, 0, num) : (UseEncoding.Equals("win1250") ? Encoding.GetEncoding(1250).GetString(buffer, 0, num) : ("0"))));
 						return text;
 					}
+					httpWebResponse.Close();
 				}
 				catch (Exception projectError)
 				{
@@ -1463,7 +1470,7 @@ namespace update
 				string[] array = directories;
 				foreach (string text in array)
 				{
-					if (!text.Contains(TempPath) & !text.Contains(DodatkiPath) & !text.Contains(KopijaPath) & !text.Contains(logsPath) & !text.Contains(PriponkaPath))
+					if (text != TempPath & text != DodatkiPath & text != KopijaPath & text != logsPath & text != PriponkaPath)
 					{
 						string text2 = destinationFolder + text.Substring(text.LastIndexOf("\\"));
 						CopyFolderWithSubsWithoutTempPath(text, text2);

@@ -18,16 +18,18 @@ namespace QuaveLia
                 foreach (Process proc in process1)
                 {
                     proc.Kill();
+                    proc.WaitForExit();
                     Console.WriteLine("Closing Keep Running...");
                 }
                 foreach (Process proc in process)
                 {
                     proc.Kill();
+                    proc.WaitForExit();
                     Console.WriteLine("Closing Obderen...");
                 }
 
                 Console.WriteLine("Starting Obderen...");
-                // Short pause lets the killed processes exit before the new instance starts.
+                // The killed processes have exited; a short pause lets them let go of their files.
                 Thread.Sleep(500);
                 // Relative path: resolved against the working directory, so launching from
                 // elsewhere fails to find the executable.

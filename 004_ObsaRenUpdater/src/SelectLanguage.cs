@@ -51,7 +51,13 @@ namespace ObsaRen.Updater
                     return true;
                 if (filename.ToUpper() == "PRIVITOR.CHM")
                     filename = "PRIVITOR_SL.chm";
-                string ss = filename.Substring(6, 2);
+                string ss = filename.Substring(9, 2);
+                foreach (KeyValuePair<string, string> j in selectedLanguageDictionary)
+                {
+                    if (j.Value.ToUpper() == ss.ToUpper())
+                        return true;
+                }
+                return false;
             }
             else if (filename.ToUpper().EndsWith("RESOURCES.DLL"))
             {

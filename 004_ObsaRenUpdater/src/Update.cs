@@ -313,6 +313,8 @@ namespace ObsaRen.Updater
 			}
 			catch (Exception ex)
 			{
+				MessageBox.Show("Napaka pri posodobitvi: " + ex.Message, "Opozorilo",
+					MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
 			}
 		}
@@ -392,6 +394,8 @@ namespace ObsaRen.Updater
 		#region "events"
 		private void bwUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (e.Error != null)
+				OnUpdateProgress(new UpdateProgressEventArgs("Napaka pri posodobitvi", e.Error));
 		}
 
 		private void bwUpdate_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -597,11 +601,12 @@ namespace ObsaRen.Updater
 			int i = 0;
 			FileDownloadStructure listItem;
 			ulong totalWittenBytes = 0;
-			HttpWebResponse response;
+			HttpWebResponse response = null;
 			string tempPath;
 			double speed = -1;
 			int speedCounter = 0;
 			Stopwatch sw = new Stopwatch();
+			double speedBytes = 0;
 
 			try
 			{
@@ -673,6 +678,7 @@ namespace ObsaRen.Updater
 							bytesWitten = 0;
 							speed = -1;
 							speedCounter = 0;
+							speedBytes = 0;
 							while (true)
 							{
 								if (bwUpdate.CancellationPending)
@@ -691,6 +697,7 @@ namespace ObsaRen.Updater
 
 								bytesWitten = bytesWitten + numberOfDataBytesInBuffer;
 								totalWittenBytes = totalWittenBytes + (ulong)numberOfDataBytesInBuffer;
+								speedBytes = speedBytes + numberOfDataBytesInBuffer;
 
 								int percentageCompletion = contentLength > 0
 									? (short)(bytesWitten * 100 / contentLength)
@@ -714,8 +721,9 @@ namespace ObsaRen.Updater
 									if (speedCounter >= 10)
 									{
 										if (sw.ElapsedMilliseconds != 0)
-											speed = 20480d / (sw.ElapsedMilliseconds / 1000d);
+											speed = speedBytes / (sw.ElapsedMilliseconds / 1000d);
 										sw.Reset();
+										speedBytes = 0;
 										speedCounter = 0;
 
 										bwUpdate.ReportProgress(
@@ -768,6 +776,7 @@ namespace ObsaRen.Updater
 						{
 							Type = UpdateProgressType.Canceled
 						});
+						break;
 					}
 				}
 				return !canceled;
@@ -775,6 +784,8 @@ namespace ObsaRen.Updater
 			catch (System.Net.WebException ex)
 			{
 				timerTimeout.Stop();
+				if (response != null)
+					response.Close();
 
 				totalDownloadFilesContentRetryCount++;
 				if (totalDownloadFilesContentRetryCount > 10)
@@ -951,6 +962,7 @@ namespace ObsaRen.Updater
 
 		private string getFileContent(string httpFileName, string useEncoding = "ASCII", bool showError = true)
 		{
+			WebResponse response = null;
 			try
 			{
 				HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(new Uri(httpFileName));
@@ -961,7 +973,7 @@ namespace ObsaRen.Updater
 				timerTimeout.Tick += new EventHandler(timerTimeout_Tick);
 				timerTimeout.Interval = 1000;
 				timerTimeout.Start();
-				WebResponse response = webRequest.GetResponse();
+				response = webRequest.GetResponse();
 				timerTimeout.Stop();
 
 				string retVal = "0";
@@ -1012,6 +1024,11 @@ namespace ObsaRen.Updater
 					bwUpdate.ReportProgress(0, new UpdateProgressEventArgs("Napaka pri pridobivanju vsebine.", exc));
 					processFaulty = true;
 				}
+			}
+			finally
+			{
+				if (response != null)
+					response.Close();
 			}
 			return "";
 		}
@@ -1108,11 +1125,11 @@ namespace ObsaRen.Updater
 			CopyFolder(sourceFolder, destinationFolder);
 			foreach (string folder in folders)
 			{
-				if (!folder.Contains(tempPath) &&
-					!folder.Contains(dodatkiPath) &&
-					!folder.Contains(kopijaPath) &&
-					!folder.Contains(logsPath) &&
-					!folder.Contains(priponkaPath))
+				if (folder != tempPath &&
+					folder != dodatkiPath &&
+					folder != kopijaPath &&
+					folder != logsPath &&
+					folder != priponkaPath)
 				{
 					string name = destinationFolder + folder.Substring(folder.LastIndexOf("\\"));
 					CopyFolderWithSubsWithoutTempPath(folder, name);

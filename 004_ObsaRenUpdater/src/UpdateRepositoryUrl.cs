@@ -7,7 +7,7 @@ namespace ObsaRen.Updater
     /// </summary>
     public static class UpdateRepositoryUrl
     {
-        private const string httpRootPath = "http://updates.example/posodobitev/";
+        private const string httpRootPath = "https://updates.example/posodobitev/";
 
         public static string GetUrl(int serverIndex, bool useBetaChannel)
         {

@@ -94,8 +94,8 @@ namespace Obderen
             lSystemInfo.Text = detailMsg;
 
             // The copy button starts hidden in the designer and is shown only when there is detail
-            // text.
-            if (lSystemInfo.Visible == true && lSystemInfo.Text != "") btnCopySystemInfo.Visible = true;
+            // text. The label itself reads as not visible here, as Load runs before the form shows.
+            if (lSystemInfo.Text != "") btnCopySystemInfo.Visible = true;
 
             switch (systemInput)
             {

@@ -16,6 +16,7 @@ namespace Obderen.Base
 				return localContext;
 			}
 		}
+		[System.ThreadStatic]
 		private static HybridDictionary localContext;
 	}
 }

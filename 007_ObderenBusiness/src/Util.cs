@@ -27,8 +27,8 @@ namespace Obderen.Business
 
         public static IEnumerable<string> SplitString(string str, int chunkSize)
         {
-            return Enumerable.Range(0, str.Length / chunkSize)
-                                .Select(i => str.Substring(i * chunkSize, chunkSize));
+            return Enumerable.Range(0, (str.Length + chunkSize - 1) / chunkSize)
+                                .Select(i => str.Substring(i * chunkSize, Math.Min(chunkSize, str.Length - i * chunkSize)));
         }
 
         public static bool CheckSITaxNumber(string taxno)

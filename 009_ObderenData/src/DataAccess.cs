@@ -654,7 +654,7 @@ left outer join BillItem bi on bi.ID = psiu.BillItemId
 left outer join Inventory i on i.Id = psiu.InventoryId
 left outer join InventoryItem ii on ii.Id = psiu.InventoryItemId
 left outer join StockWriteoff swo on swo.Id = psiu.StockWriteoffId
-left outer join StockWriteoffItem swoi on swo.Id = psiu.StockWriteoffItemId
+left outer join StockWriteoffItem swoi on swoi.Id = psiu.StockWriteoffItemId
 outer apply (select coalesce(MAX(DateTo),'19990101') as DateTo from ProductStockRecap where ProductId = psi.ProductId) maxd
 where psiu.SrcProductStockItemId is null {0}
     and psiu.Created > coalesce(maxd.DateTo,'19990101') /*(select coalesce(MAX(DateTo),'19990101') as DateTo from ProductStockRecap where ProductId = psi.ProductId)*/
@@ -936,12 +936,12 @@ where Type = 0 and PaymentMethod in (0, 1, 2, 7) and Status = 1 " + (all ? "" :
             {
                 using (var cmd = tm.GetConnection().CreateCommand())
                 {
-                    // The range runs from midnight on 1 January to midnight at the start of 31
-                    // December. The rest of 31 December is not inside it.
+                    // The range runs from midnight on 1 January up to, not including, midnight at
+                    // the start of the next year, so all of 31 December is inside it.
                     string csel = @"
 select count(*)
 from Bill b
-where BillCustomId = @bcId and Created >= @dateFrom AND Created <= @dateTo ";
+where BillCustomId = @bcId and Created >= @dateFrom AND Created < @dateTo ";
 
                     // A null subSequence matches only bills with SubSequence null. A non-null
                     // value is compared with "=", and its parameter is added only then.
@@ -957,7 +957,7 @@ where BillCustomId = @bcId and Created >= @dateFrom AND Created <= @dateTo ";
                     cmd.CommandText = csel;
                     cmd.AddWithValue("@bcId", billCustomId);
                     cmd.AddWithValue("@dateFrom", new DateTime(year, 1, 1));
-                    cmd.AddWithValue("@dateTo", new DateTime(year, 12, 31));
+                    cmd.AddWithValue("@dateTo", new DateTime(year + 1, 1, 1));
 
                     if (subSequence != null)
                     {

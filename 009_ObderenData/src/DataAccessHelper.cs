@@ -156,7 +156,7 @@ namespace Obderen.Data
 
         /// <summary>
         /// Brackets the LIKE wildcards and doubles single quotes, so that user text matches
-        /// literally. For example, "50%" becomes "50[%]".
+        /// literally. For example, "50%" becomes "50[%]" and "a_b" becomes "a[_]b".
         /// </summary>
         public static string EscapeLikeValue(string value)
         {
@@ -169,6 +169,7 @@ namespace Obderen.Data
                     case ']':
                     case '[':
                     case '%':
+                    case '_':
                     case '*':
                         sb.Append("[").Append(c).Append("]");
                         break;

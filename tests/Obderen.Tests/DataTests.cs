@@ -246,6 +246,7 @@ namespace Obderen.Tests
 
             Assert.Equal(0, Data.DataAccess.UpdateDefaultEmployeeGroup("Admin", "Napredni", "Osnovni", "Blagajnik", "Izdaja", "Računovodstvo"));
             Assert.Equal("Napredni", DataAccessHelper.ExecuteScalar("select Name from EmployeeGroup where ID = 2"));
+            Assert.Equal("50[%] a[_]b ''x''", DataAccessHelper.EscapeLikeValue("50% a_b 'x'"));
 
             Assert.Equal(0, Data.DataAccess.UpdateDefaultCustomer("Kupec"));
             new CustomerDal().Save(NewCustomer("Prvi", null, null));

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using Obderen.Business;
 using Obderen.Business.Settings;
@@ -48,6 +49,20 @@ namespace Obderen.Tests
         }
 
         [Fact]
+        public void AFailingPackageStopsTheUpgradeAndIsNotReportedAsSuccess()
+        {
+            TestDatabase.NewFolder();
+            // An Ingredient table that already has the column package 1.2.0.2 adds.
+            TestDatabase.Exec("create table Ingredient (Id int IDENTITY(1,1) not null, Name nvarchar(100) not null, EmTagId int not null, AllergenId int)");
+            using (var dialogs = new DialogClicker())
+            {
+                new DBUpdater().ChechForUpdate();
+                Assert.Equal(new[] { "SystemMsgBox", "ScrollMsgBox" }, dialogs.Seen);
+            }
+            Assert.Equal(new Version(0, 1, 0, 0), new DBUpdater().GetCurrentDBVersion());
+        }
+
+        [Fact]
         public void StartReadsTheDemoLicenceAndSettingsKeptInTheDatabase()
         {
             TestDatabase.Start();
@@ -72,6 +87,14 @@ namespace Obderen.Tests
             reread.DontShowSubRenewalUntil = "20101231";
             reread.Save();
             Assert.Equal("20101231", new ApplicationSSSettings().DontShowSubRenewalUntil);
+
+            // The provider's reset and a reload, as .NET Framework's Reset() joins them (Mono's
+            // saves in between).
+            foreach (IApplicationSettingsProvider provider in reread.Providers)
+                provider.Reset(reread.Context);
+            reread.Reload();
+            Assert.Equal("20001231", reread.DontShowSubRenewalUntil);
+            Assert.Equal(-1, reread.LastLoggedUserId);
         }
     }
 }

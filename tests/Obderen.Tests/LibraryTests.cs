@@ -48,6 +48,9 @@ namespace Obderen.Tests
             var lines = Util.BreakText(text, 48).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
             Assert.Equal(new[] { "Napaka pri zadnjem vnosu. Popravite ali ", "izbrišite vnos in nadaljujte." }, lines);
             Assert.Equal("Kratko.", Util.BreakText("Kratko.", 48));
+
+            Assert.Equal(new[] { "SI12", "3456", "79" }, Util.SplitString("SI12345679", 4));
+            Assert.Equal(new[] { "1234", "5678" }, Util.SplitString("12345678", 4));
         }
 
         [Fact]

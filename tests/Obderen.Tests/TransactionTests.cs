@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Obderen.Base.Manager;
 using Obderen.Contracts.NPoco;
 using Obderen.Data.DAL;
@@ -40,6 +41,36 @@ namespace Obderen.Tests
                 db.Insert(new Meal { Name = "no commit" });
             }
             Assert.Single(meals.GetList());
+        }
+
+        [Fact]
+        public void AScopeOfItsOwnLeavesTheOpenScopeInPlay()
+        {
+            using (var outer = TransactionManager.GetManager("outer"))
+            {
+                using (var own = TransactionManager.GetNewManager("own"))
+                    Assert.NotSame(outer, own);
+                using (var inner = TransactionManager.GetManager("inner"))
+                    Assert.Same(outer, inner);
+            }
+        }
+
+        [Fact]
+        public void EachThreadHasItsOwnScopes()
+        {
+            using (var outer = TransactionManager.GetManager("outer"))
+            {
+                TransactionManager other = null;
+                var thread = new Thread(() =>
+                {
+                    using (var manager = TransactionManager.GetManager("other thread"))
+                        other = manager;
+                });
+                thread.Start();
+                thread.Join();
+                Assert.NotNull(other);
+                Assert.NotSame(outer, other);
+            }
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Windows.Forms;
 using System.Xml.Serialization;
 using LanbeNo.PriviTorActivation;
 using ObsaRen.Updater;
@@ -51,6 +53,31 @@ namespace Obderen.Tests
             Assert.False(result.Success);
             Assert.False(string.IsNullOrEmpty(result.Error));
             Assert.Null(result.Versions);
+        }
+    }
+
+    public class UpdaterMsgBoxTests
+    {
+        [Fact]
+        public void TheMessageBoxShowsItsCaptionMessageAndButtonTexts()
+        {
+            using (var box = new update.UpdaterMsgBox())
+            using (var timer = new Timer { Interval = 50 })
+            {
+                string[] seen = null;
+                timer.Tick += (s, e) =>
+                {
+                    if (!box.Visible)
+                        return;
+                    timer.Stop();
+                    var buttons = box.Controls.OfType<Button>().ToList();
+                    seen = new[] { box.Text, box.Controls.OfType<Label>().Single().Text, buttons[0].Text, buttons[1].Text };
+                    buttons[1].PerformClick();
+                };
+                timer.Start();
+                Assert.Equal(DialogResult.Cancel, box.ShowT("Na voljo je nova različica.", "Posodobitev", "Namesti", "Kasneje"));
+                Assert.Equal(new[] { "Posodobitev", "Na voljo je nova različica.", "Namesti", "Kasneje" }, seen);
+            }
         }
     }
 

@@ -106,9 +106,14 @@ namespace Obderen.DBUpdate
             string res = "";
             foreach (ScriptUpdatePackage sup in sups)
             {
-                res += UpdatePacket(sup, false, ref i);
-                // i is reset per package and still holds the count of the statements run before a
-                // failure, so aa counts executed statements, not packages.
+                string report = UpdatePacket(sup, false, ref i);
+                // A failed package was rolled back and its error shown; the later packages need its
+                // schema, so none of them runs and no success is reported.
+                if (report == null)
+                    return aa;
+                res += report;
+                // i is reset per package, so aa counts the statements of the committed packages,
+                // not packages.
                 aa += i;
             }
             ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Info, "Obderen (posodobitev baze)", "Nadgradnja podatkovne baze uspešno zaključena.",
@@ -119,7 +124,7 @@ namespace Obderen.DBUpdate
 
         /// <summary>
         /// Runs one package in a single transaction and records its version before committing. A
-        /// failure rolls back, shows the error and returns an empty report.
+        /// failure rolls back, shows the error and returns null.
         /// </summary>
         private string UpdatePacket(ScriptUpdatePackage sup, bool allowConfirmOnError, ref int i)
         {
@@ -198,7 +203,7 @@ namespace Obderen.DBUpdate
                 }
                 
             }
-            return "";
+            return null;
         }
 
         /// <summary>

@@ -117,10 +117,11 @@ namespace Obderen.Base.Manager
         public static TransactionManager GetSovereignManager(string name, string user, bool logConnectionState, int? connectionId = null)
         {
             // The constructor arguments are matched by parameter name, so TransactionInfo's
-            // constructor must keep the names name, user and connectionId.
+            // constructor must keep the names name, user, logConnectionState and connectionId.
             return GetSovereignManager(NinjectKernel.Instance.Get<TransactionInfo>(
                 new Ninject.Parameters.ConstructorArgument(nameof(name), name),
                 new Ninject.Parameters.ConstructorArgument(nameof(user), user),
+                new Ninject.Parameters.ConstructorArgument(nameof(logConnectionState), logConnectionState),
                 new Ninject.Parameters.ConstructorArgument(nameof(connectionId), connectionId)));
         }
 
@@ -271,6 +272,7 @@ namespace Obderen.Base.Manager
             var x = NinjectKernel.Instance.Get<TransactionInfo>(
                 new Ninject.Parameters.ConstructorArgument(nameof(name), name),
                 new Ninject.Parameters.ConstructorArgument(nameof(user), user),
+                new Ninject.Parameters.ConstructorArgument(nameof(logConnectionState), logConnectionState),
                 new Ninject.Parameters.ConstructorArgument(nameof(connectionId), connectionId));
             return GetNewManager(x);
         }

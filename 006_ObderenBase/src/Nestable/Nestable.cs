@@ -156,9 +156,13 @@ namespace Obderen.Base.Nestable
 					string contextName = Nested.Info.GetContextName();
 					if (ScopeOption != NestableScopeOptions.Sovereign)
 						if (ApplicationContext.LocalContext.Contains(contextName))
-							if (ScopeOption != NestableScopeOptions.Sovereign)
-								if (ApplicationContext.LocalContext.Contains(contextName))
-									ApplicationContext.LocalContext.Remove(Nested.Info.GetContextName());
+						{
+							// Only this scope leaves the context's stack; an outer one stays in play.
+							var nestables = (Stack<Nestable<T>>)ApplicationContext.LocalContext[contextName];
+							nestables.Pop();
+							if (nestables.Count == 0)
+								ApplicationContext.LocalContext.Remove(Nested.Info.GetContextName());
+						}
 					Nested.OnRemoved(Nested.Info);
 				}
 				return;

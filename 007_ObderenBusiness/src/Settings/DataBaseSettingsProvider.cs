@@ -290,8 +290,10 @@ namespace Obderen.Business.Settings
         {
             try
             {
-                // Deletes every stored row, including workstation rows of other ApplicationIDs.
+                // Deletes every stored row, including workstation rows of other ApplicationIDs, and
+                // the cache of them, so the reload that follows gives the defaults.
                 this.dal.DeleteAll();
+                this.LoadAllData();
             }
             catch (ArgumentException) { }
         }

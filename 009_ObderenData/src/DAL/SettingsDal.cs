@@ -21,7 +21,7 @@ namespace Obderen.Data.DAL
             {
                 using (IDatabase db = tmgr.GetDatabase())
                 {
-                    obj = db.SingleOrDefault<Settings>("select * from Settings where Key = @k", new { k = key });
+                    obj = db.SingleOrDefault<Settings>("select * from Settings where [Key] = @k", new { k = key });
                 }
             }
 
