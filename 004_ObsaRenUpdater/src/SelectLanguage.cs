@@ -52,12 +52,7 @@ namespace ObsaRen.Updater
                 if (filename.ToUpper() == "PRIVITOR.CHM")
                     filename = "PRIVITOR_SL.chm";
                 string ss = filename.Substring(9, 2);
-                foreach (KeyValuePair<string, string> j in selectedLanguageDictionary)
-                {
-                    if (j.Value.ToUpper() == ss.ToUpper())
-                        return true;
-                }
-                return false;
+                return selectedLanguageDictionary.ContainsValue(ss.ToLower());
             }
             else if (filename.ToUpper().EndsWith("RESOURCES.DLL"))
             {
