@@ -10,10 +10,9 @@ namespace update
     {
 
         /// <summary>
-        /// This field hides the inherited Form.Text, so Text and this.Text inside this class mean
-        /// this string, the message, not the window caption (base.Text).
+        /// The message; the window caption is Form.Text.
         /// </summary>
-        string Text;
+        string message;
         
 	    [AccessedThroughProperty("OK_Button")]
 	    private Button _OK_Button;
@@ -35,17 +34,15 @@ namespace update
 		    [MethodImpl(MethodImplOptions.Synchronized)]
 		    set
 		    {
-			    EventHandler value2 = new EventHandler(this.OK_Button_Click);
-			    Button oK_Button = this._OK_Button;
-			    if (oK_Button != null)
+			    EventHandler handler = OK_Button_Click;
+			    if (_OK_Button != null)
 			    {
-				    oK_Button.Click -= value2;
+				    _OK_Button.Click -= handler;
 			    }
-			    this._OK_Button = value;
-			    oK_Button = this._OK_Button;
-			    if (oK_Button != null)
+			    _OK_Button = value;
+			    if (_OK_Button != null)
 			    {
-				    oK_Button.Click += value2;
+				    _OK_Button.Click += handler;
 			    }
 		    }
 	    }
@@ -59,17 +56,15 @@ namespace update
 		    [MethodImpl(MethodImplOptions.Synchronized)]
 		    set
 		    {
-                EventHandler value2 = new EventHandler(this.Cancel_Button_Click);
-                Button Cancel_Button2 = this._Cancel_Button;
-			    if (Cancel_Button2 != null)
+			    EventHandler handler = Cancel_Button_Click;
+			    if (_Cancel_Button != null)
 			    {
-				    Cancel_Button2.Click -= value2;
+				    _Cancel_Button.Click -= handler;
 			    }
-			    this._Cancel_Button = value;
-			    Cancel_Button2 = this._Cancel_Button;
-			    if (Cancel_Button2 != null)
+			    _Cancel_Button = value;
+			    if (_Cancel_Button != null)
 			    {
-				    Cancel_Button2.Click += value2;
+				    _Cancel_Button.Click += handler;
 			    }
 		    }
         }
@@ -90,57 +85,49 @@ namespace update
         public UpdaterMsgBox()
         {
             Load += MessageBox_Load;
-            Button newOKButton = new Button();
-            Button newCancButton = new Button();
-            Label messageLabel = new Label();
-
-
-            OK_Button = newOKButton;
-            Cancel_Button = newCancButton;
-
-            Label1 = messageLabel;
+            OK_Button = new Button();
+            Cancel_Button = new Button();
+            Label1 = new Label();
             Controls.Add(OK_Button);
             Controls.Add(Cancel_Button);
             Controls.Add(Label1);
             Width = 400;
             Height = 200;
             
-            OK_Button.Location = new System.Drawing.Point(100, 100);
-            Cancel_Button.Location = new System.Drawing.Point(300, 100);
+            OK_Button.Location = new Point(100, 100);
+            Cancel_Button.Location = new Point(300, 100);
         }
 
-        private void OK_Button_Click(object sender, System.EventArgs e)
+        private void OK_Button_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
             Close();
         }
 
-        private void Cancel_Button_Click(object sender, System.EventArgs e)
+        private void Cancel_Button_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.Cancel;
             Close();
         }
 
-        private void MessageBox_Load(object sender, System.EventArgs e)
+        private void MessageBox_Load(object sender, EventArgs e)
         {
             // Load fires inside ShowDialog, after ShowT has stored its values.
-            Label1.Text = Text;
+            Label1.Text = message;
         }
         
 
         /// <summary>
         /// Blocks until the dialog closes. Closing from the title bar also yields Cancel.
         /// </summary>
-        public DialogResult ShowT(string Text, string HeaderText = "Obderen", string OKtext = "OK", string CancelText = "Prekliči", Color okTextColor = default(Color), Color cancelTextColor = default(Color))
+        public DialogResult ShowT(string text, string headerText = "Obderen", string okText = "OK", string cancelText = "Prekliči", Color okTextColor = default(Color), Color cancelTextColor = default(Color))
         {
             // The label inherits this colour; the buttons get their own colours below.
             ForeColor = Color.White;
-            base.Text = HeaderText;
-            this.Text = Text;
+            Text = headerText;
+            message = text;
 
-            Label1.Text = Text;
-            
-            Label1.Text = Text;
+            Label1.Text = text;
             // Omitted colours arrive as Color.Empty, so ShowT("msg") gives both buttons
             // DefaultForeColor.
             if (okTextColor == default(Color))
@@ -153,8 +140,8 @@ namespace update
             }
             OK_Button.ForeColor = okTextColor;
             Cancel_Button.ForeColor = cancelTextColor;
-            OK_Button.Text = OKtext;
-            Cancel_Button.Text = CancelText;
+            OK_Button.Text = okText;
+            Cancel_Button.Text = cancelText;
             return ShowDialog();
         }
 

@@ -108,7 +108,7 @@ namespace update
 
 		private static bool _downloadSuccessfull;
 
-		private object totalDownloadFilesCheckPresenceRetryCount;
+		private int totalDownloadFilesCheckPresenceRetryCount;
 
 		private int totalDownloadFilesContentRetryCount;
 
@@ -321,9 +321,9 @@ namespace update
 		public void ChangeTexts(string fileName, long length, long position, int percent, double speed)
 		{
 			Text = "Obderen posodobitev";
-			Label3.Text = "Velikost datoteke: " + Conversions.ToString(Math.Round((double)length / 1024.0, 2)) + " KB";
+			Label3.Text = "Velikost datoteke: " + Conversions.ToString(Math.Round(length / 1024.0, 2)) + " KB";
 			Label5.Text = "Prenašanje: " + fileName;
-			Label4.Text = "Prenešeno " + Conversions.ToString(Math.Round((double)position / 1024.0, 2)) + " KB od skupaj " + Conversions.ToString(Math.Round((double)length / 1024.0, 2)) + " KB (" + Conversions.ToString(percent) + "%)";
+			Label4.Text = "Prenešeno " + Conversions.ToString(Math.Round(position / 1024.0, 2)) + " KB od skupaj " + Conversions.ToString(Math.Round(length / 1024.0, 2)) + " KB (" + percent + "%)";
 			if (speed == -1.0)
 			{
 				Label2.Text = "Hitrost: izračunavanje...";
@@ -357,13 +357,10 @@ namespace update
 					CreateFolder(TempPath);
 				}
 			}
-			catch (Exception projectError)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
 				ShowErrorMessage();
 				DownloadComplete(cancelled: true);
-				ProjectData.ClearProjectError();
 				return;
 			}
 			try
@@ -380,13 +377,10 @@ namespace update
 					return;
 				}
 			}
-			catch (Exception projectError2)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError2);
-				Exception ex2 = projectError2;
 				ShowErrorMessage();
 				DownloadComplete(cancelled: true);
-				ProjectData.ClearProjectError();
 				return;
 			}
 			try
@@ -397,13 +391,10 @@ namespace update
 					throw new Exception();
 				}
 			}
-			catch (Exception projectError3)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError3);
-				Exception ex3 = projectError3;
 				ShowErrorMessage();
 				DownloadComplete(cancelled: true);
-				ProjectData.ClearProjectError();
 				return;
 			}
 			if (!StartFromSimpleShop)
@@ -415,11 +406,8 @@ namespace update
 					Label2.Text = "";
 					Label4.Text = "Prenešeno 100%";
 				}
-				catch (Exception projectError4)
+				catch (Exception)
 				{
-					ProjectData.SetProjectError(projectError4);
-					Exception ex4 = projectError4;
-					ProjectData.ClearProjectError();
 				}
 			}
 			if (!Directory.Exists(TempPath))
@@ -435,12 +423,9 @@ namespace update
 				DeleteBackupFolder(BackupPath);
 				CopyFolderWithSubsWithoutTempPath(startupPath, BackupPath);
 			}
-			catch (Exception projectError5)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError5);
-				Exception ex5 = projectError5;
-				MessageBox.Show(ex5.Message + "\r\n\r\nPosodobitev se bo nadaljevala brez izdelane varnostne kopije.", "Napaka pri izdelavi varnostne kopije", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-				ProjectData.ClearProjectError();
+				MessageBox.Show(ex.Message + "\r\n\r\nPosodobitev se bo nadaljevala brez izdelane varnostne kopije.", "Napaka pri izdelavi varnostne kopije", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 			if (!StartFromSimpleShop)
 			{
@@ -460,16 +445,15 @@ namespace update
 				int i = 0;
 				try
 				{
-					int num = 0;
-					int num2 = startFileIndex;
-					int num3 = filesToDownload.Count - 1;
-					i = num2;
-					while (i <= num3)
+					int downloadCount = 0;
+					int lastIndex = filesToDownload.Count - 1;
+					i = startFileIndex;
+					while (i <= lastIndex)
 					{
 						fileDownloadStructure fileDownloadStructure = filesToDownload[i];
 						fileDownloadStructure.localFileName = startupPath + fileDownloadStructure.filename.Replace("/", "\\");
 						fileDownloadStructure.shortFileName = fileDownloadStructure.filename.Substring(fileDownloadStructure.filename.LastIndexOf("/") + 1);
-						fileDownloadStructure.tempFileName = TempPath + "\\" + fileDownloadStructure.shortFileName + Conversions.ToString(num);
+						fileDownloadStructure.tempFileName = TempPath + "\\" + fileDownloadStructure.shortFileName + downloadCount;
 						if (fileDownloadStructure.download)
 						{
 							timeoutCount = 0;
@@ -480,7 +464,7 @@ namespace update
 							TimerTimeout.Stop();
 							fileDownloadStructure.filelength = checked((ulong)httpWebResponse.ContentLength);
 							TotalFileLength += fileDownloadStructure.filelength;
-							num++;
+							downloadCount++;
 							httpWebResponse.GetResponseStream().Close();
 						}
 						else
@@ -496,19 +480,16 @@ namespace update
 					}
 					result = true;
 				}
-				catch (WebException projectError)
+				catch (WebException ex)
 				{
-					ProjectData.SetProjectError(projectError);
-					WebException ex = projectError;
 					TimerTimeout.Stop();
-					totalDownloadFilesCheckPresenceRetryCount = Operators.AddObject(totalDownloadFilesCheckPresenceRetryCount, 1);
-					if (Operators.ConditionalCompareObjectGreater(totalDownloadFilesCheckPresenceRetryCount, 10, TextCompare: false))
+					totalDownloadFilesCheckPresenceRetryCount++;
+					if (totalDownloadFilesCheckPresenceRetryCount > 10)
 					{
 						throw new WebException(ex.ToString());
 					}
 					MessageBox.Show("Napaka pri posodabljanju. Preverite vašo povezavo z omrežjem.", "Opozorilo", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					result = DownloadFilesCheckPresence(ref TotalFileLength, i);
-					ProjectData.ClearProjectError();
 				}
 				return result;
 			}
@@ -521,34 +502,33 @@ namespace update
 			Stopwatch stopwatch = new Stopwatch();
 			checked
 			{
-				int i3 = 0;
+				int i = 0;
 				HttpWebResponse httpWebResponse = null;
 				try
 				{
-					int num = startFileIndex;
-					int num2 = startFileIndex;
-					int num3 = filesToDownload.Count - 1;
-					i3 = num2;
-					while (i3 <= num3)
+					int fileNumber = startFileIndex;
+					int lastIndex = filesToDownload.Count - 1;
+					i = startFileIndex;
+					while (i <= lastIndex)
 					{
-						num++;
-						fileDownloadStructure fileDownloadStructure = filesToDownload[i3];
+						fileNumber++;
+						fileDownloadStructure fileDownloadStructure = filesToDownload[i];
 						if (fileDownloadStructure.download)
 						{
 							if (fileDownloadStructure.shortFileName.ToUpper().EndsWith(".CHM"))
 							{
 								fileDownloadStructure.download = false;
-								filesToDownload.RemoveAt(i3);
-								filesToDownload.Insert(i3, fileDownloadStructure);
-								i3++;
+								filesToDownload.RemoveAt(i);
+								filesToDownload.Insert(i, fileDownloadStructure);
+								i++;
 								continue;
 							}
 							if (fileDownloadStructure.shortFileName.ToUpper().EndsWith("RESOURCES.DLL"))
 							{
 								fileDownloadStructure.download = false;
-								filesToDownload.RemoveAt(i3);
-								filesToDownload.Insert(i3, fileDownloadStructure);
-								i3++;
+								filesToDownload.RemoveAt(i);
+								filesToDownload.Insert(i, fileDownloadStructure);
+								i++;
 								continue;
 							}
 							HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(httpRootPath + "/" + fileDownloadStructure.version + fileDownloadStructure.filename);
@@ -560,28 +540,25 @@ namespace update
 							long contentLength = httpWebResponse.ContentLength;
 							if (!StartFromSimpleShop)
 							{
-								Invoke(new ChangeTextsSafe(ChangeTexts), "(" + Conversions.ToString(num) + "/" + Conversions.ToString(filesToDownload.Count) + ") " + fileDownloadStructure.shortFileName, contentLength, 0L, 0, 0);
+								Invoke(new ChangeTextsSafe(ChangeTexts), "(" + fileNumber + "/" + filesToDownload.Count + ") " + fileDownloadStructure.shortFileName, contentLength, 0L, 0, 0);
 							}
-							string text = fileDownloadStructure.filename.Substring(0, fileDownloadStructure.filename.LastIndexOf("/"));
-							string[] array = text.Split('/');
-							text = startupPath;
-							string[] array2 = array;
-							foreach (string text2 in array2)
+							string folder = startupPath;
+							foreach (string folderName in fileDownloadStructure.filename.Substring(0, fileDownloadStructure.filename.LastIndexOf("/")).Split('/'))
 							{
-								if (Operators.CompareString(text2, "", TextCompare: false) != 0)
+								if (folderName != "")
 								{
-									text = text + "\\" + text2;
-									if (!Directory.Exists(text))
+									folder = folder + "\\" + folderName;
+									if (!Directory.Exists(folder))
 									{
-										Directory.CreateDirectory(text);
+										Directory.CreateDirectory(folder);
 									}
 								}
 							}
 							using (FileStream fileStream = new FileStream(fileDownloadStructure.tempFileName, FileMode.Create))
 							{
-								long num4 = 0L;
-								double num5 = -1.0;
-								int num6 = 0;
+								long fileBytesRead = 0L;
+								double speed = -1.0;
+								int blockCount = 0;
 								while (true)
 								{
 									if (BackgroundWorker1.CancellationPending)
@@ -589,55 +566,53 @@ namespace update
 										return false;
 									}
 									stopwatch.Start();
-									byte[] array3 = new byte[4096];
+									byte[] buffer = new byte[4096];
 									timeoutCount = 0;
 									TimerTimeout.Start();
-									int num7 = httpWebResponse.GetResponseStream().Read(array3, 0, 4096);
+									int bytesRead = httpWebResponse.GetResponseStream().Read(buffer, 0, 4096);
 									TimerTimeout.Stop();
-									num4 += num7;
-									downloadedBytes = Convert.ToUInt64(decimal.Add(new decimal(downloadedBytes), new decimal(num7)));
-									short value = (short)Math.Round((double)num4 * 100.0 / (double)contentLength);
+									fileBytesRead += bytesRead;
+									downloadedBytes += (ulong)bytesRead;
+									short percent = (short)Math.Round(fileBytesRead * 100.0 / contentLength);
 									if (!StartFromSimpleShop)
 									{
-										Invoke(new ChangeTextsSafe(ChangeTexts), "(" + Conversions.ToString(num) + "/" + Conversions.ToString(filesToDownload.Count) + ") " + fileDownloadStructure.shortFileName, contentLength, num4, value, num5);
+										Invoke(new ChangeTextsSafe(ChangeTexts), "(" + fileNumber + "/" + filesToDownload.Count + ") " + fileDownloadStructure.shortFileName, contentLength, fileBytesRead, percent, speed);
 									}
 									if (downloadedBytes > TotalFileLength)
 									{
 										downloadedBytes = TotalFileLength;
 									}
-									if (num7 == 0)
+									if (bytesRead == 0)
 									{
 										break;
 									}
-									fileStream.Write(array3, 0, num7);
+									fileStream.Write(buffer, 0, bytesRead);
 									stopwatch.Stop();
-									num6++;
-									if (num6 >= 5)
+									blockCount++;
+									if (blockCount >= 5)
 									{
 										if (stopwatch.ElapsedMilliseconds != 0L)
 										{
-											num5 = 20480.0 / ((double)stopwatch.ElapsedMilliseconds / 1000.0);
+											speed = 20480.0 / (stopwatch.ElapsedMilliseconds / 1000.0);
 										}
 										stopwatch.Reset();
-										num6 = 0;
+										blockCount = 0;
 									}
 								}
 								httpWebResponse.GetResponseStream().Close();
 							}
 						}
-						filesToDownload[i3] = fileDownloadStructure;
+						filesToDownload[i] = fileDownloadStructure;
 						if (!StartFromSimpleShop)
 						{
-							UpdateProgressBar(Convert.ToUInt64(i3 + 1), Convert.ToUInt64(filesToDownload.Count));
+							UpdateProgressBar(Convert.ToUInt64(i + 1), Convert.ToUInt64(filesToDownload.Count));
 						}
-						i3++;
+						i++;
 					}
 					result = true;
 				}
-				catch (WebException projectError)
+				catch (WebException ex)
 				{
-					ProjectData.SetProjectError(projectError);
-					WebException ex = projectError;
 					TimerTimeout.Stop();
 					if (httpWebResponse != null)
 					{
@@ -649,8 +624,7 @@ namespace update
 						throw new WebException(ex.ToString());
 					}
 					MessageBox.Show("Napaka pri posodabljanju. Preverite vašo povezavo z omrežjem." + Environment.NewLine + "Število poskusov: " + totalDownloadFilesContentRetryCount + " / 10", "Opozorilo", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-					result = DownloadFilesContent(TotalFileLength, i3);
-					ProjectData.ClearProjectError();
+					result = DownloadFilesContent(TotalFileLength, i);
 				}
 				return result;
 			}
@@ -663,7 +637,7 @@ namespace update
 			{
 				if (!StartFromSimpleShop)
 				{
-					while (checksShop())
+					while (IsSimpleShopRunning())
 					{
 						if (Interaction.MsgBox("Pred nadaljevanjem prosim zaprite program Obderen.", MsgBoxStyle.OkCancel, "Obderen posodobitev") == MsgBoxResult.Cancel)
 						{
@@ -674,38 +648,33 @@ namespace update
 						}
 					}
 				}
-				int num = 0;
+				int i = 0;
 				checked
 				{
-					int num2 = filesToDownload.Count - 1;
-					while (num <= num2)
+					int lastIndex = filesToDownload.Count - 1;
+					while (i <= lastIndex)
 					{
-						fileDownloadStructure fileDownloadStructure = filesToDownload[num];
+						fileDownloadStructure fileDownloadStructure = filesToDownload[i];
 						if (fileDownloadStructure.delete)
 						{
 							try
 							{
 								File.Delete(fileDownloadStructure.localFileName);
 							}
-							catch (Exception projectError)
+							catch (Exception)
 							{
-								ProjectData.SetProjectError(projectError);
 								try
 								{
 									File.Move(fileDownloadStructure.localFileName, fileDownloadStructure.localFileName + ".bak");
 								}
-								catch (Exception projectError2)
+								catch (Exception)
 								{
-									ProjectData.SetProjectError(projectError2);
-									Exception ex = projectError2;
-									ProjectData.ClearProjectError();
 								}
-								ProjectData.ClearProjectError();
 							}
 						}
 						else if (fileDownloadStructure.download)
 						{
-							if (Operators.CompareString(fileDownloadStructure.shortFileName.ToUpper(), "DBUPDATE.TXT", TextCompare: false) == 0)
+							if (fileDownloadStructure.shortFileName.ToUpper() == "DBUPDATE.TXT")
 							{
 								string contents = File.ReadAllText(fileDownloadStructure.tempFileName);
 								File.AppendAllText(fileDownloadStructure.localFileName, contents);
@@ -718,17 +687,15 @@ namespace update
 									{
 										File.Move(fileDownloadStructure.localFileName, fileDownloadStructure.localFileName + ".bak");
 									}
-									catch (Exception projectError3)
+									catch (Exception)
 									{
-										ProjectData.SetProjectError(projectError3);
-										ProjectData.ClearProjectError();
 									}
 								}
 								File.Copy(fileDownloadStructure.tempFileName, fileDownloadStructure.localFileName, overwrite: true);
 							}
 							File.Delete(fileDownloadStructure.tempFileName);
 						}
-						num++;
+						i++;
 					}
 					if (!StartFromSimpleShop)
 					{
@@ -737,14 +704,11 @@ namespace update
 					return true;
 				}
 			}
-			catch (Exception projectError4)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError4);
-				Exception ex2 = projectError4;
 				ShowErrorMessage();
 				DownloadComplete(cancelled: true);
 				result = false;
-				ProjectData.ClearProjectError();
 			}
 			return result;
 		}
@@ -756,13 +720,11 @@ namespace update
 
 		private void StartDownload()
 		{
-			new Random();
-			Microsoft.VisualBasic.VBMath.Randomize();
-			httpRootPath = "https://updates.example/posodobitev/";
+			httpRootPath = httpRootPath1;
 			rbServer1.Checked = true;
-			httpRootPathSql = "https://updates.example/posodobitev/";
+			httpRootPathSql = httpRootPath1Sql;
 			rbServer1sql.Checked = false;
-			if (!Information.IsNothing(culture))
+			if (culture != null)
 			{
 				BackgroundWorker1.RunWorkerAsync(culture);
 			}
@@ -784,7 +746,7 @@ namespace update
 		{
 			DateTime validUntil = default(DateTime);
 			string zipFileName = "";
-			if (!Information.IsNothing(culture))
+			if (culture != null)
 			{
 				Thread.CurrentThread.CurrentUICulture = culture;
 			}
@@ -805,13 +767,10 @@ namespace update
 					CreateFolder(TempPath);
 				}
 			}
-			catch (Exception projectError)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
 				ShowErrorMessage();
 				DownloadComplete(cancelled: true);
-				ProjectData.ClearProjectError();
 				return;
 			}
 			if (!Directory.Exists(BackupPath))
@@ -823,16 +782,13 @@ namespace update
 				DeleteBackupFolder(BackupPath);
 				CopyFolderWithSubsWithoutTempPath(startupPath, BackupPath);
 			}
-			catch (Exception projectError2)
+			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(projectError2);
-				Exception ex2 = projectError2;
-				MessageBox.Show(ex2.Message);
+				MessageBox.Show(ex.Message);
 				Application.Exit();
-				ProjectData.ClearProjectError();
 				return;
 			}
-			while (checksShop())
+			while (IsSimpleShopRunning())
 			{
 				if (Interaction.MsgBox("Pred nadaljevanjem prosim zaprite program Obderen.", MsgBoxStyle.OkCancel, "Obderen posodobitev") == MsgBoxResult.Cancel)
 				{
@@ -894,13 +850,10 @@ namespace update
 				}
 				DownloadComplete(cancelled: false);
 			}
-			catch (Exception projectError3)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError3);
-				Exception ex3 = projectError3;
 				ShowErrorMessage();
 				DownloadComplete(cancelled: true);
-				ProjectData.ClearProjectError();
 			}
 		}
 
@@ -923,7 +876,7 @@ namespace update
 			}
 			if (!StartFromSimpleShop)
 			{
-				while (checksShop())
+				while (IsSimpleShopRunning())
 				{
 					if (Interaction.MsgBox("Pred nadaljevanjem prosim zaprite program Obderen.", MsgBoxStyle.OkCancel, "Obderen posodobitev") == MsgBoxResult.Cancel)
 					{
@@ -941,7 +894,7 @@ namespace update
 			string[] result = null;
 			try
 			{
-				string fileContent = getFileContent(httpRootPath + "/" + version + "/prenos.txt");
+				string fileContent = getFileContent(httpRootPath + "/" + version + httpFileList);
 				if (fileContent.Length > 0)
 				{
 					fileContent = fileContent.Replace("\r", "");
@@ -950,13 +903,10 @@ namespace update
 					result = fileContent.Split('|');
 				}
 			}
-			catch (Exception projectError)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
 				ShowErrorMessage();
 				ProcessFaulty = true;
-				ProjectData.ClearProjectError();
 			}
 			return result;
 		}
@@ -966,24 +916,20 @@ namespace update
 			string result;
 			try
 			{
-				string fileContent;
 				timeoutCount = 0;
 				TimerTimeout.Start();
-				fileContent = (result = getFileContent(httpRootPath + "/" + version + "/prenos_opis.rtf", "win1250", ShowError: false));
+				result = getFileContent(httpRootPath + "/" + version + httpUpgradeText, "win1250", ShowError: false);
 				TimerTimeout.Stop();
 			}
-			catch (Exception projectError)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(projectError);
-				Exception ex = projectError;
 				TimerTimeout.Stop();
 				result = "";
-				ProjectData.ClearProjectError();
 			}
 			return result;
 		}
 
-		private bool checksShop()
+		private bool IsSimpleShopRunning()
 		{
 			checked
 			{
@@ -1003,7 +949,7 @@ namespace update
 		{
 			checked
 			{
-				bool flag = false;
+				bool updateDatabase = false;
 				try
 				{
 					string contents = File.ReadAllText(startupPath + "\\v.txt");
@@ -1015,7 +961,7 @@ namespace update
 						rbServer2.Checked = false;
 						rbServer1sql.Checked = false;
 						rbServer2sql.Checked = false;
-						if (Operators.CompareString(httpRootPathSql, "https://updates.example/posodobitev/", TextCompare: false) == 0)
+						if (httpRootPathSql == httpRootPath1Sql)
 						{
 							rbServer1sql.Checked = true;
 						}
@@ -1041,48 +987,45 @@ namespace update
 					if (versions != null)
 					{
 						versionRTF = new Dictionary<string, string>();
-						bool flag2 = false;
-						string[] array = versions;
-						foreach (string text in array)
+						bool lastVersionReached = false;
+						foreach (string version in versions)
 						{
-							if (!flag2)
+							if (!lastVersionReached)
 							{
-								string updateTextInfo = getUpdateTextInfo(Conversions.ToString(Conversion.Val(text)));
+								string updateTextInfo = getUpdateTextInfo(Conversions.ToString(Conversion.Val(version)));
 								if (updateTextInfo.Length > 0)
 								{
-									versionRTF.Add(text, updateTextInfo);
+									versionRTF.Add(version, updateTextInfo);
 								}
 								else if (!StartFromSimpleShop)
 								{
 									HideRTFBox();
 								}
-								string[] fileList = getFileList(Conversions.ToString(Conversion.Val(text)));
+								string[] fileList = getFileList(Conversions.ToString(Conversion.Val(version)));
 								if (fileList == null)
 								{
 									throw new Exception("Napaka na posodobitvenem strežniku - /prenos.txt.");
 								}
-								string[] array2 = fileList;
-								foreach (string text2 in array2)
+								foreach (string listedFile in fileList)
 								{
-									bool flag3 = false;
-									string text3 = text2;
-									if (text3.StartsWith("#"))
+									bool deleteFile = false;
+									string fileName = listedFile;
+									if (fileName.StartsWith("#"))
 									{
-										text3 = text3.Substring(1);
-										flag3 = true;
+										fileName = fileName.Substring(1);
+										deleteFile = true;
 									}
-									bool flag4 = false;
-									if (Operators.CompareString(text3.ToUpper(), "/DBUPDATE.TXT", TextCompare: false) != 0)
+									bool alreadyListed = false;
+									if (fileName.ToUpper() != "/DBUPDATE.TXT")
 									{
-										int num = filesToDownload.Count - 1;
-										for (int j = 0; j <= num; j++)
+										for (int j = 0; j < filesToDownload.Count; j++)
 										{
 											fileDownloadStructure fileDownloadStructure = filesToDownload[j];
-											if (Operators.CompareString(fileDownloadStructure.filename, text3, TextCompare: false) == 0)
+											if (fileDownloadStructure.filename == fileName)
 											{
-												flag4 = true;
-												fileDownloadStructure.version = Conversions.ToString(Conversion.Val(text));
-												if (flag3)
+												alreadyListed = true;
+												fileDownloadStructure.version = Conversions.ToString(Conversion.Val(version));
+												if (deleteFile)
 												{
 													fileDownloadStructure.delete = true;
 													fileDownloadStructure.download = false;
@@ -1096,53 +1039,50 @@ namespace update
 											}
 										}
 									}
-									else if (text3.ToUpper().Contains("DBUPDATE.TXT") || text3.ToUpper().Contains("DBUPDATESQL.TXT"))
+									else if (fileName.ToUpper().Contains("DBUPDATE.TXT") || fileName.ToUpper().Contains("DBUPDATESQL.TXT"))
 									{
-										flag = true;
+										updateDatabase = true;
 									}
-									if (!flag4)
+									if (!alreadyListed)
 									{
-										fileDownloadStructure fileDownloadStructure2 = default(fileDownloadStructure);
-										if (flag3)
+										fileDownloadStructure newFile = default(fileDownloadStructure);
+										if (deleteFile)
 										{
-											fileDownloadStructure2.download = false;
-											fileDownloadStructure2.delete = true;
-											fileDownloadStructure2.version = Conversions.ToString(Conversion.Val(text));
-											fileDownloadStructure2.filename = text3;
+											newFile.download = false;
+											newFile.delete = true;
+											newFile.version = Conversions.ToString(Conversion.Val(version));
+											newFile.filename = fileName;
 										}
 										else
 										{
-											fileDownloadStructure2.download = true;
-											fileDownloadStructure2.delete = false;
-											fileDownloadStructure2.version = Conversions.ToString(Conversion.Val(text));
-											fileDownloadStructure2.filename = text3;
+											newFile.download = true;
+											newFile.delete = false;
+											newFile.version = Conversions.ToString(Conversion.Val(version));
+											newFile.filename = fileName;
 										}
-										filesToDownload.Add(fileDownloadStructure2);
+										filesToDownload.Add(newFile);
 									}
 								}
-								if (text.EndsWith("@"))
+								if (version.EndsWith("@"))
 								{
-									flag2 = true;
+									lastVersionReached = true;
 								}
-								if (text.EndsWith("+") | text.EndsWith("+@"))
+								if (version.EndsWith("+") | version.EndsWith("+@"))
 								{
-									flag = true;
+									updateDatabase = true;
 								}
 							}
 						}
 						if (!StartFromSimpleShop && versionRTF.Count > 0)
 						{
-							SetComboboxVersion(flag);
+							SetComboboxVersion(updateDatabase);
 						}
 					}
 				}
-				catch (Exception projectError)
+				catch (Exception)
 				{
-					ProjectData.SetProjectError(projectError);
-					Exception ex = projectError;
 					ShowErrorMessage();
 					ProcessFaulty = true;
-					ProjectData.ClearProjectError();
 					return 1;
 				}
 				return 1;
@@ -1269,45 +1209,40 @@ namespace update
 					TimerTimeout.Start();
 					HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 					TimerTimeout.Stop();
-					string text = "0";
-					int num = (int)httpWebResponse.ContentLength;
-					if (num > 0)
+					int contentLength = (int)httpWebResponse.ContentLength;
+					if (contentLength > 0)
 					{
-						byte[] buffer = new byte[num + 1];
+						byte[] buffer;
 						using (MemoryStream memoryStream = new MemoryStream())
 						{
 							while (true)
 							{
-								byte[] buffer2 = new byte[4096];
+								byte[] block = new byte[4096];
 								timeoutCount = 0;
 								TimerTimeout.Start();
-								int num2 = httpWebResponse.GetResponseStream().Read(buffer2, 0, 4096);
+								int bytesRead = httpWebResponse.GetResponseStream().Read(block, 0, 4096);
 								TimerTimeout.Stop();
-								if (num2 == 0)
+								if (bytesRead == 0)
 								{
 									break;
 								}
-								memoryStream.Write(buffer2, 0, num2);
+								memoryStream.Write(block, 0, bytesRead);
 							}
 							buffer = memoryStream.ToArray();
 							httpWebResponse.GetResponseStream().Close();
 						}
-						text = (UseEncoding.Equals("ASCII") ? Encoding.ASCII.GetString(buffer, 0, num) : (UseEncoding.Equals("UTF-8") ? Encoding.UTF8.GetString(buffer, 0, num) : (UseEncoding.Equals("win1250") ? Encoding.GetEncoding(1250).GetString(buffer, 0, num) : ("0"))));
-						return text;
+						return UseEncoding.Equals("ASCII") ? Encoding.ASCII.GetString(buffer, 0, contentLength) : (UseEncoding.Equals("UTF-8") ? Encoding.UTF8.GetString(buffer, 0, contentLength) : (UseEncoding.Equals("win1250") ? Encoding.GetEncoding(1250).GetString(buffer, 0, contentLength) : "0"));
 					}
 					httpWebResponse.Close();
 				}
-				catch (Exception projectError)
+				catch (Exception)
 				{
-					ProjectData.SetProjectError(projectError);
-					Exception ex = projectError;
 					TimerTimeout.Stop();
 					if (ShowError)
 					{
 						ShowErrorMessage();
 						ProcessFaulty = true;
 					}
-					ProjectData.ClearProjectError();
 				}
 				return "";
 			}
@@ -1353,13 +1288,11 @@ namespace update
 		{
 			if (InvokeRequired)
 			{
-				object progress2 = progress;
-				object total2 = total;
 				ChangeTotalProgressSafe method = delegate(object a0, object a1)
 				{
 					UpdateProgressBar(Conversions.ToULong(a0), Conversions.ToULong(a1));
 				};
-				Invoke(method, progress2, total2);
+				Invoke(method, progress, total);
 			}
 			else
 			{
@@ -1382,11 +1315,8 @@ namespace update
 					{
 						File.Delete(path);
 					}
-					catch (Exception projectError)
+					catch (Exception)
 					{
-						ProjectData.SetProjectError(projectError);
-						Exception ex = projectError;
-						ProjectData.ClearProjectError();
 					}
 				}
 			}
@@ -1407,10 +1337,8 @@ namespace update
 						{
 							Directory.Delete(text);
 						}
-						catch (Exception projectError)
+						catch (Exception)
 						{
-							ProjectData.SetProjectError(projectError);
-							ProjectData.ClearProjectError();
 						}
 					}
 				}
@@ -1431,10 +1359,8 @@ namespace update
 					{
 						Directory.Delete(path);
 					}
-					catch (Exception projectError)
+					catch (Exception)
 					{
-						ProjectData.SetProjectError(projectError);
-						ProjectData.ClearProjectError();
 					}
 				}
 				DeleteFilesInFolder(folder);
@@ -1446,12 +1372,11 @@ namespace update
 			checked
 			{
 				string text = folder.Substring(0, folder.IndexOf("\\"));
-				string[] array = folder.Split('\\');
-				foreach (string text2 in array)
+				foreach (string folderName in folder.Split('\\'))
 				{
-					if (Operators.CompareString(text2, "", TextCompare: false) != 0 & !text2.EndsWith(":"))
+					if (folderName != "" & !folderName.EndsWith(":"))
 					{
-						text = text + "\\" + text2;
+						text = text + "\\" + folderName;
 						if (!Directory.Exists(text))
 						{
 							Directory.CreateDirectory(text);
@@ -1467,8 +1392,7 @@ namespace update
 			{
 				string[] directories = Directory.GetDirectories(sourceFolder);
 				CopyFolder(sourceFolder, destinationFolder);
-				string[] array = directories;
-				foreach (string text in array)
+				foreach (string text in directories)
 				{
 					if (text != TempPath & text != DodatkiPath & text != KopijaPath & text != logsPath & text != PriponkaPath)
 					{
@@ -1488,22 +1412,18 @@ namespace update
 				{
 					CreateFolder(destinationFolder);
 				}
-				string[] array = files;
-				foreach (string text in array)
+				foreach (string text in files)
 				{
-					if (Operators.CompareString(new FileInfo(text).Name.ToLower(), "desktop.ini", TextCompare: false) != 0)
+					if (new FileInfo(text).Name.ToLower() != "desktop.ini")
 					{
 						string destFileName = destinationFolder + text.Substring(text.LastIndexOf("\\"));
 						try
 						{
 							File.Copy(text, destFileName, overwrite: true);
 						}
-						catch (Exception projectError)
+						catch (Exception ex)
 						{
-							ProjectData.SetProjectError(projectError);
-							Exception ex = projectError;
 							MessageBox.Show("Nastal je problem pri kopiranju datoteke " + text + Environment.NewLine + ex.ToString() + "\r\n" + "\r\nPosodobitev se bo nadaljevala brez izdelane varnostne kopije.", "Napaka pri izdelavi varnostne kopije", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-							ProjectData.ClearProjectError();
 						}
 					}
 				}
@@ -1524,7 +1444,7 @@ namespace update
 				startupPath = applicationStartupPath;
 				StartFromSimpleShop = fromSimpleShop;
 				this.culture = culture;
-				if (!Information.IsNothing(this.culture))
+				if (this.culture != null)
 				{
 					Thread.CurrentThread.CurrentUICulture = this.culture;
 				}
