@@ -8,20 +8,20 @@ namespace QuaveLia
     {
         static void Main(string[] args)
         {
-            if (IsProcessOpen("KeepRunning") >= 1 || IsProcessOpen("Obderen") >= 1)
+            if (CountProcesses("KeepRunning") >= 1 || CountProcesses("Obderen") >= 1)
             {
-                Process[] process1 = Process.GetProcessesByName("KeepRunning");
-                Process[] process = Process.GetProcessesByName("Obderen");
+                Process[] keepRunningProcesses = Process.GetProcessesByName("KeepRunning");
+                Process[] obderenProcesses = Process.GetProcessesByName("Obderen");
 
                 // The watchdog is killed first so it cannot relaunch Obderen while that is being
                 // closed.
-                foreach (Process proc in process1)
+                foreach (Process proc in keepRunningProcesses)
                 {
                     proc.Kill();
                     proc.WaitForExit();
                     Console.WriteLine("Closing Keep Running...");
                 }
-                foreach (Process proc in process)
+                foreach (Process proc in obderenProcesses)
                 {
                     proc.Kill();
                     proc.WaitForExit();
@@ -37,13 +37,12 @@ namespace QuaveLia
             }
         }
 
-        static int IsProcessOpen(string name)
+        static int CountProcesses(string name)
         {
             int count = 0;
             foreach (Process p in Process.GetProcesses())
             {
-                // Ordinal, case-sensitive match on the name without ".exe"; returns how many
-                // instances run.
+                // Case-sensitive match on the name without ".exe"; returns how many instances run.
                 if (p.ProcessName.CompareTo(name) == 0)
                 {
                     count += 1;
