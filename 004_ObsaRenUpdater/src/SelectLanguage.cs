@@ -10,10 +10,10 @@ namespace ObsaRen.Updater
 
         static SelectLanguage()
         {
-            FillAvailbleLanguageList();
+            FillAvailableLanguageList();
         }
 
-        static void FillAvailbleLanguageList()
+        static void FillAvailableLanguageList()
         {
             languageDictionary = new Dictionary<string, string>();
             languageDictionary.Add("Slovenščina", "sl"); // Slovenian
@@ -51,8 +51,8 @@ namespace ObsaRen.Updater
                     return true;
                 if (filename.ToUpper() == "PRIVITOR.CHM")
                     filename = "PRIVITOR_SL.chm";
-                string ss = filename.Substring(9, 2);
-                return selectedLanguageDictionary.ContainsValue(ss.ToLower());
+                string languageCode = filename.Substring(9, 2);
+                return selectedLanguageDictionary.ContainsValue(languageCode.ToLower());
             }
             else if (filename.ToUpper().EndsWith("RESOURCES.DLL"))
             {
@@ -72,7 +72,7 @@ namespace ObsaRen.Updater
                 }
                 // Only resource DLLs inside a known language folder are filtered, and the rest are
                 // downloaded.
-                if (foundLang == true)
+                if (foundLang)
                 {
                     foreach (KeyValuePair<string, string> j in selectedLanguageDictionary)
                     {

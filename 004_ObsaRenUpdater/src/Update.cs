@@ -71,7 +71,7 @@ namespace ObsaRen.Updater
 
 		private string appVersion;
 
-		private string serialNumer;
+		private string serialNumber;
 		private string licGuid;
 		private int licVersion;
 
@@ -88,12 +88,12 @@ namespace ObsaRen.Updater
 		#endregion
 
 		public Update(bool fromSimpleShop, string applicationStartupPath, CultureInfo culture, string appVersion,
-			string serialNumer, string licGuid, int licVersion)
+			string serialNumber, string licGuid, int licVersion)
 		{
 			startupPath = applicationStartupPath;
 			startedFromSimpleShop = fromSimpleShop;
 			this.appVersion = appVersion;
-			this.serialNumer = serialNumer;
+			this.serialNumber = serialNumber;
 			this.licGuid = licGuid;
 			this.licVersion = licVersion;
 			this.culture = culture;
@@ -113,11 +113,11 @@ namespace ObsaRen.Updater
 
 		#region "Public Members"
 		public static int CheckForNewVersion(bool useBetaChannel, string startupPath, string appVersion,
-			string serialNumer, string licGuid, int licVersion)
+			string serialNumber, string licGuid, int licVersion)
 		{
 			PriviTorActivation.PriviTorUpdateType ret =
 				CheckForUpdates(useBetaChannel, startupPath,
-			appVersion, serialNumer, licGuid, licVersion);
+			appVersion, serialNumber, licGuid, licVersion);
 
 			if (ret.Success)
 			{
@@ -139,7 +139,7 @@ namespace ObsaRen.Updater
 		}
 
 		private static PriviTorActivation.PriviTorUpdateType CheckForUpdates(bool useBetaChannel, string startupPath,
-			string appVersion, string serialNumer, string licGuid, int licVersion)
+			string appVersion, string serialNumber, string licGuid, int licVersion)
 		{
 			PriviTorActivation.SimpleLicence sl =
 				new PriviTorActivation.SimpleLicence();
@@ -147,14 +147,14 @@ namespace ObsaRen.Updater
 			sl.Timeout = 5000;
 
 			return sl.CheckForUpdates(
-				GetCurentVersion(appVersion, startupPath) + "-" + Environment.OSVersion.VersionString,
-				serialNumer, licGuid, licVersion,
+				GetCurrentVersion(appVersion, startupPath) + "-" + Environment.OSVersion.VersionString,
+				serialNumber, licGuid, licVersion,
 				true,
 				UpdateRepositoryUrl.GetApplicationType(useBetaChannel), true, "Obderen");
 		}
 
 
-		public static string GetCurentVersion(string appVersion, string startupPath)
+		public static string GetCurrentVersion(string appVersion, string startupPath)
 		{
 			string currentVersion = appVersion;
 
@@ -260,7 +260,7 @@ namespace ObsaRen.Updater
 
 			try
 			{
-				while (ChecksShop())
+				while (IsSimpleShopRunning())
 				{
 					if (MessageBox.Show("Prosim zaprite Obderen predno nadaljujete.", "Obderen posodobitev", MessageBoxButtons.OKCancel,
 						MessageBoxIcon.Exclamation) == DialogResult.Cancel)
@@ -319,7 +319,7 @@ namespace ObsaRen.Updater
 			}
 		}
 
-		private bool ChecksShop()
+		private bool IsSimpleShopRunning()
 		{
 			var workingProcesses = Process.GetProcesses();
 
@@ -508,7 +508,7 @@ namespace ObsaRen.Updater
 				DeleteFolder(backupPath, true);
 				CopyFolderWithSubsWithoutTempPath(startupPath, backupPath);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 
 			}
@@ -596,11 +596,11 @@ namespace ObsaRen.Updater
 		private bool DownloadFilesContent(ulong totalFileLength, int startFileIndex = 0)
 		{
 			Int64 contentLength;
-			Int64 bytesWitten;
+			Int64 bytesWritten;
 			int realIndex;
 			int i = 0;
 			FileDownloadStructure listItem;
-			ulong totalWittenBytes = 0;
+			ulong totalWrittenBytes = 0;
 			HttpWebResponse response = null;
 			string tempPath;
 			double speed = -1;
@@ -675,7 +675,7 @@ namespace ObsaRen.Updater
 
 						using (FileStream fs = new FileStream(listItem.tempFileName, FileMode.Create))
 						{
-							bytesWitten = 0;
+							bytesWritten = 0;
 							speed = -1;
 							speedCounter = 0;
 							speedBytes = 0;
@@ -695,18 +695,18 @@ namespace ObsaRen.Updater
 									response.GetResponseStream().Read(dataByteBuffer, 0, 4096);
 								timerTimeout.Stop();
 
-								bytesWitten = bytesWitten + numberOfDataBytesInBuffer;
-								totalWittenBytes = totalWittenBytes + (ulong)numberOfDataBytesInBuffer;
+								bytesWritten = bytesWritten + numberOfDataBytesInBuffer;
+								totalWrittenBytes = totalWrittenBytes + (ulong)numberOfDataBytesInBuffer;
 								speedBytes = speedBytes + numberOfDataBytesInBuffer;
 
 								int percentageCompletion = contentLength > 0
-									? (short)(bytesWitten * 100 / contentLength)
+									? (int)(bytesWritten * 100 / contentLength)
 									: 0;
 
 
-								if (totalWittenBytes > totalFileLength)
+								if (totalWrittenBytes > totalFileLength)
 								{
-									totalWittenBytes = totalFileLength;
+									totalWrittenBytes = totalFileLength;
 								}
 
 								if (numberOfDataBytesInBuffer == 0)
@@ -735,7 +735,7 @@ namespace ObsaRen.Updater
 												"/" + filesToDownload.Count.ToString() + ") " + listItem.shortFileName)
 											{
 												Length = contentLength,
-												Read = bytesWitten,
+												Read = bytesWritten,
 												CurrentSpeed = speed
 											});
 									}
@@ -804,7 +804,7 @@ namespace ObsaRen.Updater
 			try
 			{
 				PriviTorActivation.PriviTorUpdateType ret = CheckForUpdates(useBetaChannel, startupPath,
-				appVersion, serialNumer, licGuid, licVersion);
+				appVersion, serialNumber, licGuid, licVersion);
 
 				if (!ret.Success) return false;
 
@@ -814,10 +814,10 @@ namespace ObsaRen.Updater
 				{
 					filesToDownload = new List<FileDownloadStructure>();
 					versionRTF = new Dictionary<string, string>();
-					bool teror = false;
+					bool lastVersionReached = false;
 					foreach (string newVersion in newVersions)
 					{
-						if (!teror)
+						if (!lastVersionReached)
 						{
 							string verCode = getUpdateTextInfo(newVersion);
 							if (verCode.Length > 0)
@@ -828,9 +828,9 @@ namespace ObsaRen.Updater
 							{
 								throw new Exception("Napaka na posodobitvenem strežniku - /prenos.txt.");
 							}
-							foreach (string fileListRaw1 in fileListRaw)
+							foreach (string rawFileListItem in fileListRaw)
 							{
-								string fileListItem = fileListRaw1;
+								string fileListItem = rawFileListItem;
 
 								bool delete = false;
 								if (fileListItem.StartsWith("#"))
@@ -885,7 +885,7 @@ namespace ObsaRen.Updater
 
 							if (newVersion.EndsWith("@"))
 							{
-								teror = true;
+								lastVersionReached = true;
 							}
 						}
 					}
@@ -935,7 +935,7 @@ namespace ObsaRen.Updater
 					version + httpUpgradeText, "win1250", false);
 				timerTimeout.Stop();
 			}
-			catch (Exception exc)
+			catch (Exception)
 			{
 				timerTimeout.Stop();
 			}
@@ -982,7 +982,7 @@ namespace ObsaRen.Updater
 				Int64 contentLength = response.ContentLength;
 				if (contentLength > 0)
 				{
-					Byte[] buffer = new Byte[contentLength];
+					Byte[] buffer;
 					using (MemoryStream outputFile = new MemoryStream())
 					{
 						//Save
@@ -1039,7 +1039,7 @@ namespace ObsaRen.Updater
 			{
 				timerTimeout.Stop();
 				bwUpdate.CancelAsync();
-				bwUpdate.ReportProgress(0, (new UpdateProgressEventArgs("Prišlo je do napake pri prenašanju datotek.", null)));
+				bwUpdate.ReportProgress(0, new UpdateProgressEventArgs("Prišlo je do napake pri prenašanju datotek.", null));
 				DownloadComplete(true);
 			}
 			timeoutCount++;
@@ -1071,7 +1071,7 @@ namespace ObsaRen.Updater
 					{
 						Directory.Delete(f);
 					}
-					catch (Exception ex)
+					catch (Exception)
 					{
 					}
 				}
@@ -1091,7 +1091,7 @@ namespace ObsaRen.Updater
 				{
 					File.Delete(f);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 				}
 			}
@@ -1160,8 +1160,8 @@ namespace ObsaRen.Updater
 				catch (Exception ex)
 				{
 					bwUpdate.ReportProgress(0,
-						 (new UpdateProgressEventArgs("Nastal je problem pri kopiranju datoteke " + file + ". Posodobitev se bo nadaljevala brez izdelane varnostne kopije.",
-						  ex)));
+						 new UpdateProgressEventArgs("Nastal je problem pri kopiranju datoteke " + file + ". Posodobitev se bo nadaljevala brez izdelane varnostne kopije.",
+						  ex));
 				}
 			}
 		}

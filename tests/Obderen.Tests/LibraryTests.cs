@@ -111,15 +111,15 @@ namespace Obderen.Tests
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             var vtxt = Path.Combine(dir, "v.txt");
-            Assert.Equal("2.5.0.0", Update.GetCurentVersion("2.5.0.0", dir));
+            Assert.Equal("2.5.0.0", Update.GetCurrentVersion("2.5.0.0", dir));
             File.WriteAllText(vtxt, "250001");
-            Assert.Equal("2.5.0.001", Update.GetCurentVersion("2.5.0.0", dir));
+            Assert.Equal("2.5.0.001", Update.GetCurrentVersion("2.5.0.0", dir));
             File.WriteAllText(vtxt, "2510012#SQL");
-            Assert.Equal("2.5.10.012", Update.GetCurentVersion("2.5.0.0", dir));
+            Assert.Equal("2.5.10.012", Update.GetCurrentVersion("2.5.0.0", dir));
             File.WriteAllText(vtxt, "25001");
-            Assert.Equal("2.5.0.0", Update.GetCurentVersion("2.5.0.0", dir));
+            Assert.Equal("2.5.0.0", Update.GetCurrentVersion("2.5.0.0", dir));
             File.WriteAllText(vtxt, "25a001");
-            Assert.Equal("2.5.0.0", Update.GetCurentVersion("2.5.0.0", dir));
+            Assert.Equal("2.5.0.0", Update.GetCurrentVersion("2.5.0.0", dir));
         }
 
         [Fact]

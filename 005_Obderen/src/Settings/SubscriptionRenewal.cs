@@ -101,7 +101,7 @@ namespace Obderen.Settings
                                      };
                     // The e-mail and phone are sent as typed, because only the validation above
                     // trims them.
-                    response = client.PlaceOrder(ObsaRen.Updater.Update.GetCurentVersion(GlobalSettings.AppVersion, Application.StartupPath),
+                    response = client.PlaceOrder(ObsaRen.Updater.Update.GetCurrentVersion(GlobalSettings.AppVersion, Application.StartupPath),
                                                  License.Current.SerialNumber,
                                                  License.Current.Gid,
                                                  License.Current.LicenceVersion,
@@ -168,7 +168,7 @@ namespace Obderen.Settings
                                          "https://licensing.example/Activation/SimpleLicence.svc",
                                          Timeout = 5000
                                      };
-                    PriviTorPrice price = client.GetPrice(ObsaRen.Updater.Update.GetCurentVersion(GlobalSettings.AppVersion, Application.StartupPath),
+                    PriviTorPrice price = client.GetPrice(ObsaRen.Updater.Update.GetCurrentVersion(GlobalSettings.AppVersion, Application.StartupPath),
                                                        License.Current.SerialNumber,
                                                        License.Current.Gid,
                                                        License.Current.LicenceVersion,
