@@ -166,7 +166,7 @@ namespace Obderen
         public static void InitSettings()
         {
             // The settings live in the database, so it is brought to the program's level first.
-            new DBUpdate.DBUpdater().ChechForUpdate();
+            new DBUpdate.DBUpdater().CheckForUpdate();
 
             // These values come from the executing assembly's attributes. The product name is the
             // settings provider's name, so it is set before the settings are created.

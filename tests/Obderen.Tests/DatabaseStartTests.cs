@@ -18,7 +18,7 @@ namespace Obderen.Tests
             TestDatabase.NewFolder();
             using (var dialogs = new DialogClicker())
             {
-                Assert.Equal(5, new DBUpdater().ChechForUpdate());
+                Assert.Equal(5, new DBUpdater().CheckForUpdate());
                 Assert.Equal(new[] { "SystemMsgBox", "ScrollMsgBox" }, dialogs.Seen);
             }
 
@@ -34,7 +34,7 @@ namespace Obderen.Tests
 
             using (var dialogs = new DialogClicker())
             {
-                Assert.Equal(0, new DBUpdater().ChechForUpdate());
+                Assert.Equal(0, new DBUpdater().CheckForUpdate());
                 Assert.Empty(dialogs.Seen);
             }
         }
@@ -44,7 +44,7 @@ namespace Obderen.Tests
         {
             TestDatabase.NewFolder();
             using (new DialogClicker("btnCancel"))
-                new DBUpdater().ChechForUpdate();
+                new DBUpdater().CheckForUpdate();
             Assert.Equal(new Version(0, 1, 0, 0), new DBUpdater().GetCurrentDBVersion());
         }
 
@@ -56,7 +56,7 @@ namespace Obderen.Tests
             TestDatabase.Exec("create table Ingredient (Id int IDENTITY(1,1) not null, Name nvarchar(100) not null, EmTagId int not null, AllergenId int)");
             using (var dialogs = new DialogClicker())
             {
-                new DBUpdater().ChechForUpdate();
+                new DBUpdater().CheckForUpdate();
                 Assert.Equal(new[] { "SystemMsgBox", "ScrollMsgBox" }, dialogs.Seen);
             }
             Assert.Equal(new Version(0, 1, 0, 0), new DBUpdater().GetCurrentDBVersion());

@@ -27,7 +27,7 @@ namespace Obderen.DBUpdate
         }
 
         //returns number of updates done
-        public int ChechForUpdate()
+        public int CheckForUpdate()
         {
             Program.log.Info("CheckForUpdate");
             IScript iScript = new IScript(provider);
@@ -46,29 +46,29 @@ namespace Obderen.DBUpdate
 
             // Fast path: the newest package already matches the stored version, so nothing runs
             // even if the assembly version differs.
-            ScriptUpdatePackage scriptp = iScript.GetLastPackage();
-            if (scriptp.Version == curDBVersion)
+            ScriptUpdatePackage lastPackage = iScript.GetLastPackage();
+            if (lastPackage.Version == curDBVersion)
                 return 0;
-            ScriptUpdatePackage scriptPrev = iScript.GetPreviousPackage();
+            ScriptUpdatePackage previousPackage = iScript.GetPreviousPackage();
             // Only one step behind, so just the newest package runs; the count returned is 1 even
             // if the user declines the confirmation dialog.
-            if (scriptPrev.Version == curDBVersion)
+            if (previousPackage.Version == curDBVersion)
             {
-                UpdatePackets(new ScriptUpdatePackage[] { scriptp });
+                UpdatePackages(new ScriptUpdatePackage[] { lastPackage });
                 return 1;
             }
 
             // Every package newer than the stored version, run in Sequence order rather than
             // version order, so Sequence must agree with the intended upgrade order.
-            ScriptUpdatePackage[] scriptpo = (from x in iScript.GetAllPackages()
+            ScriptUpdatePackage[] pendingPackages = (from x in iScript.GetAllPackages()
                                               where x.Version > curDBVersion
                                               orderby x.Sequence
                                               select x).ToArray();
 
-            UpdatePackets(scriptpo);
+            UpdatePackages(pendingPackages);
 
             // Reports how many packages were pending, not how many the user actually let run.
-            return scriptpo.Length;
+            return pendingPackages.Length;
         }
 
         public Version GetCurrentDBVersion()
@@ -95,38 +95,38 @@ namespace Obderen.DBUpdate
         /// Asks once for confirmation, then runs each package in the given order and shows a
         /// combined report; returns the statement total.
         /// </summary>
-        private int UpdatePackets(ScriptUpdatePackage[] sups)
+        private int UpdatePackages(ScriptUpdatePackage[] packages)
         {
             SystemMsgBox msgb = new SystemMsgBox("DBUPDATE2");
             if (msgb.ShowDialog() != DialogResult.Yes)
                 return 0;
 
             int i = 0;
-            int aa = 0;
-            string res = "";
-            foreach (ScriptUpdatePackage sup in sups)
+            int statementCount = 0;
+            string reports = "";
+            foreach (ScriptUpdatePackage sup in packages)
             {
-                string report = UpdatePacket(sup, false, ref i);
+                string report = UpdatePackage(sup, false, ref i);
                 // A failed package was rolled back and its error shown; the later packages need its
                 // schema, so none of them runs and no success is reported.
                 if (report == null)
-                    return aa;
-                res += report;
-                // i is reset per package, so aa counts the statements of the committed packages,
-                // not packages.
-                aa += i;
+                    return statementCount;
+                reports += report;
+                // i is reset per package, so statementCount counts the statements of the committed
+                // packages, not packages.
+                statementCount += i;
             }
             ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Info, "Obderen (posodobitev baze)", "Nadgradnja podatkovne baze uspešno zaključena.",
-                        "Nadgradnja zaključena. Izvršenih je bilo: " + aa + " posodobitev." + Environment.NewLine +
-                        Environment.NewLine + "Podatkovno poročilo:" + Environment.NewLine + res); smb.ShowDialog();
-            return aa;
+                        "Nadgradnja zaključena. Izvršenih je bilo: " + statementCount + " posodobitev." + Environment.NewLine +
+                        Environment.NewLine + "Podatkovno poročilo:" + Environment.NewLine + reports); smb.ShowDialog();
+            return statementCount;
         }
 
         /// <summary>
         /// Runs one package in a single transaction and records its version before committing. A
         /// failure rolls back, shows the error and returns null.
         /// </summary>
-        private string UpdatePacket(ScriptUpdatePackage sup, bool allowConfirmOnError, ref int i)
+        private string UpdatePackage(ScriptUpdatePackage sup, bool allowConfirmOnError, ref int i)
         {
             Program.log.Info("UpdatePacket :" + sup.VersionStr);
             string sql = "";
@@ -197,7 +197,7 @@ namespace Obderen.DBUpdate
                 ScrollMsgBox smb = new ScrollMsgBox(ScrollMsgType.Error, "Napaka pri podatkovni nadgradnji.",
                         "Napaka pri nadgradnji podatkovne baze.", "Podatkovno poročilo:" + Environment.NewLine + ex.Message); smb.ShowDialog();
                 // Only the manual recheck allows marking a failed package as applied.
-                if (allowConfirmOnError && MessageBox.Show("Potrditev (verzije) izvedene nadgradnje?", "Vprašanje",MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
+                if (allowConfirmOnError && MessageBox.Show("Potrditev (verzije) izvedene nadgradnje?", "Vprašanje",MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     ConfirmDBVersion(sup);
                 }
@@ -214,20 +214,20 @@ namespace Obderen.DBUpdate
         {
             Obderen.Data.DAL.SettingsDal sDal = new Obderen.Data.DAL.SettingsDal();
             IScript iScript = new IScript(provider);
-            var DBVersionList = sDal.GetDBVersionList(false);
+            var dbVersionList = sDal.GetDBVersionList(false);
             foreach (ScriptUpdatePackage dbupd in (from x in iScript.GetAllPackages()
                                                      orderby x.Sequence
                                                      select x).ToList())
             {
                 // Matches by exact version string, so the text format of Ver must equal
                 // VersionStr.
-                if (!DBVersionList.Any(x=>x.Ver==dbupd.VersionStr))
+                if (!dbVersionList.Any(x=>x.Ver==dbupd.VersionStr))
                 {
                     DialogResult res = MessageBox.Show("Izvedem in potrdim-YES, Samo potrdim-NO, Preskoči-Cancel:"+Environment.NewLine+Environment.NewLine + string.Join(Environment.NewLine, dbupd.Statements), "Manjkajoča posodobitev: " + dbupd.VersionStr, MessageBoxButtons.YesNoCancel);
                     if (res == DialogResult.Yes)
                     {
                         int i = 0;
-                        UpdatePacket(dbupd, true, ref i);
+                        UpdatePackage(dbupd, true, ref i);
                     }
                     if (res == DialogResult.No)
                     {
@@ -244,7 +244,7 @@ namespace Obderen.DBUpdate
         private static void ConfirmDBVersion(ScriptUpdatePackage sup)
         {
             Obderen.Data.DAL.SettingsDal sDal = new Obderen.Data.DAL.SettingsDal();
-            Obderen.Contracts.NPoco.DBVersion dbv = new Contracts.NPoco.DBVersion();
+            DBVersion dbv = new DBVersion();
             dbv.Ver = sup.VersionStr;
             dbv.Source = "App";
             dbv.Applied = DateTime.Now;
