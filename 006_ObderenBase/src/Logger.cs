@@ -23,25 +23,25 @@ namespace Obderen.Base
 		public Logger(string type, string level, string filename = null, string path = null, bool close = true)
 		{
 			if (string.IsNullOrWhiteSpace(path))
-				path = System.Configuration.ConfigurationManager.AppSettings["LogPath"];
+				path = ConfigurationManager.AppSettings["LogPath"];
 
-			level = Init(type, level, filename, path, close);
+			Init(type, level, filename, path, close);
 		}
 
 
 		public Logger(string type, string filename = null, string path = null, bool close = true)
 		{
-			string loglevel = System.Configuration.ConfigurationManager.AppSettings["LogLevel"];
+			string loglevel = ConfigurationManager.AppSettings["LogLevel"];
 			if (loglevel == null || loglevel == "")
 				loglevel = "ERROR";
 
 			if (string.IsNullOrWhiteSpace(path))
-				path = System.Configuration.ConfigurationManager.AppSettings["LogPath"];
+				path = ConfigurationManager.AppSettings["LogPath"];
 
-			loglevel = Init(type, loglevel, filename, path, close);
+			Init(type, loglevel, filename, path, close);
 		}
 
-		private string Init(string type, string level, string filename, string path, bool close)
+		private void Init(string type, string level, string filename, string path, bool close)
 		{
 			this.type = type;
 			this.filename = filename;
@@ -58,7 +58,6 @@ namespace Obderen.Base
 				this.level = 1;
 			else
 				this.level = 0;
-			return level;
 		}
 
 
@@ -124,8 +123,6 @@ namespace Obderen.Base
 		public StreamWriter GetStream()
 		{
 			UpdateSW();
-			if (sw == null)
-				return null;
 			return sw;
 		}
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ninject;
-using DocumentFormat.OpenXml.Spreadsheet;
-using Microsoft.SqlServer.Server;
 using Obderen.Base.Data;
 using Obderen.Base.Nestable;
 using Obderen.Contracts;
@@ -269,12 +267,11 @@ namespace Obderen.Base.Manager
         public static TransactionManager GetNewManager(string name, string user, bool logConnectionState, int? connectionId = null)
         {
             // Arguments are matched by parameter name, as in the other factories.
-            var x = NinjectKernel.Instance.Get<TransactionInfo>(
+            return GetNewManager(NinjectKernel.Instance.Get<TransactionInfo>(
                 new Ninject.Parameters.ConstructorArgument(nameof(name), name),
                 new Ninject.Parameters.ConstructorArgument(nameof(user), user),
                 new Ninject.Parameters.ConstructorArgument(nameof(logConnectionState), logConnectionState),
-                new Ninject.Parameters.ConstructorArgument(nameof(connectionId), connectionId));
-            return GetNewManager(x);
+                new Ninject.Parameters.ConstructorArgument(nameof(connectionId), connectionId)));
         }
 
         /// <summary>

@@ -253,17 +253,15 @@ namespace Obderen.Base.Util.ExportToExcel
 		private static void AppendHeaderTextCell(string cellReference, string cellStringValue, OpenXmlWriter writer)
 		{
 			//  Add a new Excel Cell to our Row 
-			OpenXmlWriter thisWriter = writer;
 			Cell cell = new Cell() { CellValue = new CellValue(cellStringValue), CellReference = cellReference, DataType = CellValues.String };
-			thisWriter.WriteElement(cell);
+			writer.WriteElement(cell);
 		}
 
 		private static void AppendTextCell(string cellReference, string cellStringValue, OpenXmlWriter writer)
 		{
 			//  Add a new Excel Cell to our Row 
-			OpenXmlWriter thisWriter = writer;
 			Cell cell = new Cell() { CellValue = new CellValue(cellStringValue), CellReference = cellReference, DataType = CellValues.String };
-			thisWriter.WriteElement(cell);
+			writer.WriteElement(cell);
 		}
 
 		private static void AppendDateCell(string cellReference, DateTime dateTimeValue, OpenXmlWriter writer)
@@ -273,25 +271,22 @@ namespace Obderen.Base.Util.ExportToExcel
 			// for now.
 			string stringValue = dateTimeValue.ToShortDateString();
 
-			OpenXmlWriter thisWriter = writer;
 			Cell cell = new Cell() { CellValue = new CellValue(stringValue), CellReference = cellReference, DataType = CellValues.String };
-			thisWriter.WriteElement(cell);
+			writer.WriteElement(cell);
 		}
 
 		private static void AppendFormulaCell(string cellReference, string cellStringValue, OpenXmlWriter writer)
 		{
 			//  Add a new Excel Cell to our Row 
-			OpenXmlWriter thisWriter = writer;
 			Cell cell = new Cell() { CellFormula = new CellFormula(cellStringValue), CellReference = cellReference, DataType = CellValues.Number };
-			thisWriter.WriteElement(cell);
+			writer.WriteElement(cell);
 		}
 
 		private static void AppendNumericCell(string cellReference, string cellStringValue, OpenXmlWriter writer)
 		{
 			//  Add a new Excel Cell to our Row 
-			OpenXmlWriter thisWriter = writer;
 			Cell cell = new Cell() { CellValue = new CellValue(cellStringValue), CellReference = cellReference, DataType = CellValues.Number };
-			thisWriter.WriteElement(cell);
+			writer.WriteElement(cell);
 		}
 
 		/// <summary>
