@@ -74,11 +74,11 @@ namespace Obderen.Business.Settings
                         // GetEntryAssembly can return null when hosted without a managed entry
                         // point; the resulting exception falls back to the executing assembly's
                         // version.
-                        appVersion = System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString();
+                        appVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
                     }
                     catch
                     {
-                        appVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                        appVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                     }
                 }
 
