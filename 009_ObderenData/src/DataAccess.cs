@@ -46,8 +46,6 @@ namespace Obderen.Data
             {
                 using (var cmd = tm.GetConnection().CreateCommand())
                 {
-                    DateTime now = DateTime.Now;
-                    DateTime today = new DateTime(now.Year, now.Month, now.Day);
                     // Counts bills of type 0 with this payment method across all time. There is no
                     // date filter.
                     cmd.CommandText = "select count(*) from bill where PaymentMethod = @paymentMethodId and Type=0";
@@ -337,7 +335,7 @@ namespace Obderen.Data
                         // instead of an exception.
                         return (int)o;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         return 0;
                     }
