@@ -800,7 +800,6 @@ namespace update
 			}
 			try
 			{
-				string fileName = startupPath;
 				using (ZipInputStream zipInputStream = new ZipInputStream(File.OpenRead(zipFileName)))
 				{
 					zipInputStream.Password = zipPassword;
@@ -811,25 +810,24 @@ namespace update
 						{
 							if (nextEntry.IsFile)
 							{
-								if (Operators.CompareString(nextEntry.Name, "", TextCompare: false) != 0)
+								if (nextEntry.Name != "")
 								{
-									string path = fileName + "\\" + nextEntry.Name;
+									string path = startupPath + "\\" + nextEntry.Name;
 									if (File.Exists(path))
 									{
 										File.Delete(path);
 									}
 									using (FileStream fileStream = File.Create(path))
 									{
-										int num = 2048;
 										byte[] buffer = new byte[2049];
 										while (true)
 										{
-											num = zipInputStream.Read(buffer, 0, buffer.Length);
-											if (num <= 0)
+											int bytesRead = zipInputStream.Read(buffer, 0, buffer.Length);
+											if (bytesRead <= 0)
 											{
 												break;
 											}
-											fileStream.Write(buffer, 0, num);
+											fileStream.Write(buffer, 0, bytesRead);
 										}
 										fileStream.Close();
 									}
@@ -837,10 +835,10 @@ namespace update
 							}
 							else if (nextEntry.IsDirectory)
 							{
-								string text = fileName + "\\" + nextEntry.Name;
-								if (!Directory.Exists(text))
+								string folder = startupPath + "\\" + nextEntry.Name;
+								if (!Directory.Exists(folder))
 								{
-									Directory.CreateDirectory(text);
+									Directory.CreateDirectory(folder);
 								}
 							}
 							nextEntry = zipInputStream.GetNextEntry();
